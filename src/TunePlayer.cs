@@ -1,0 +1,161 @@
+using System;
+using UnityEngine;
+/// <summary>
+/// A single player for note sounds that persists across scene loads. It owns six audio sources, so
+/// notes can overlap when playOver is set.
+/// </summary>
+public class TunePlayer : MonoBehaviour
+{
+	private static TunePlayer instance;
+	public const int NUM_NOTES = 3;
+	public const int NUM_SOURCES = 6;
+	private AudioClip hitNoise;
+	private AudioClip missNoise;
+	public string hitSoundName;
+	private AudioSource[] audioSource = new AudioSource[6];
+	private int currentTune;
+	private int currentNoise;
+	private bool bNeedsLoad = true;
+	public bool playOver;
+	/// <summary>
+	/// Setting either property forces the clips to reload before the next note.
+	/// </summary>
+	public int CurrentNoise
+	{
+		get
+		{
+			return this.currentNoise;
+		}
+		set
+		{
+			this.bNeedsLoad = true;
+			this.currentNoise = value;
+		}
+	}
+	public int CurrentTune
+	{
+		get
+		{
+			return this.currentTune;
+		}
+		set
+		{
+			this.bNeedsLoad = true;
+			this.currentTune = value;
+		}
+	}
+	public TunePlayer()
+	{
+		this.currentTune = 0;
+	}
+	public void Start()
+	{
+		UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+	}
+	/// <summary>
+	/// Creates the player and its six sources on first use. Callers of PlayNote go through here.
+	/// </summary>
+	public static TunePlayer The()
+	{
+		if (TunePlayer.instance == null)
+		{
+			GameObject gameObject = new GameObject("TunePlayer");
+			TunePlayer.instance = gameObject.AddComponent<TunePlayer>();
+			for (int i = 0; i < 6; i++)
+			{
+				TunePlayer.instance.audioSource[i] = gameObject.AddComponent<AudioSource>();
+			}
+		}
+		if (TunePlayer.instance == null || TunePlayer.instance.audioSource == null)
+		{
+			Debug.LogError("MusicPlayer creation failed");
+			return null;
+		}
+		return TunePlayer.instance;
+	}
+	/// <summary>
+	/// The hit clip comes from hitSoundName, or Bell when it is null. Either clip failing to load
+	/// aborts the note, and loading is retried on the next note.
+	/// </summary>
+	private bool LoadSounds()
+	{
+		string path = "Sounds/Bell";
+		if (this.hitSoundName != null)
+		{
+			path = "Sounds/" + this.hitSoundName;
+		}
+		this.hitNoise = (Resources.Load(path) as AudioClip);
+		if (this.hitNoise == null)
+		{
+			Debug.LogError("Error loading music " + path);
+			return false;
+		}
+		path = "Sounds/Miss_Santa";
+		this.missNoise = (Resources.Load(path) as AudioClip);
+		if (this.missNoise == null)
+		{
+			Debug.LogError("Error loading music " + path);
+			return false;
+		}
+		return true;
+	}
+	private bool PlayNoteInternal(int idx, float vol, float pitchOffset)
+	{
+		if (game.SOUND_OFF)
+		{
+			return false;
+		}
+		if (this.bNeedsLoad)
+		{
+			if (!this.LoadSounds())
+			{
+				return false;
+			}
+			this.bNeedsLoad = false;
+		}
+		float num = game.ConvertNoteToPitch(idx);
+		// pitchOffset is in semitones, at 1/12 octave each. The pitch is 2^num, so num 1 doubles
+		// the playback rate and -1 halves it.
+		num += pitchOffset * 0.0833333358f;
+		if (this.audioSource[0] == null)
+		{
+			Debug.LogError("Audio source does not exist");
+			return false;
+		}
+		AudioSource audioSource = this.audioSource[0];
+		// With playOver set, the last idle source is used. If none is idle, source 0 is stopped
+		// and reused.
+		if (this.playOver)
+		{
+			for (int i = 0; i < 6; i++)
+			{
+				if (!this.audioSource[i].isPlaying)
+				{
+					audioSource = this.audioSource[i];
+				}
+			}
+		}
+		if (audioSource.isPlaying)
+		{
+			audioSource.Stop();
+		}
+		// Note indices below -100 play the miss clip instead of the hit clip.
+		if ((float)idx < -100f)
+		{
+			audioSource.clip = this.missNoise;
+		}
+		else
+		{
+			audioSource.clip = this.hitNoise;
+		}
+		audioSource.loop = false;
+		audioSource.pitch = 1f * Mathf.Pow(2f, num);
+		audioSource.volume = vol;
+		audioSource.Play();
+		return true;
+	}
+	public static void PlayNote(int idx, float vol, float pitchOffset)
+	{
+		TunePlayer.The().PlayNoteInternal(idx, vol, pitchOffset);
+	}
+}
