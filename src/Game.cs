@@ -563,7 +563,7 @@ public class game : MonoBehaviour
         ActivateScreen(storeScreen);
     }
 
-    public static void GoToIAPScreen(float time, bool forceBuy)
+    public static void GoToIAPScreen(float time, bool forceBuy = false)
     {
         int key = 0;
 
@@ -580,7 +580,7 @@ public class game : MonoBehaviour
     /// <summary>
     /// A negative time skips the fade but still shows ads, and so does a time of 10 or more.
     /// </summary>
-    public static void GoToZoo(float time, bool adds)
+    public static void GoToZoo(float time, bool adds = true)
     {
         int key = 0;
 

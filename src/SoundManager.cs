@@ -161,7 +161,7 @@ public class SoundManager : MonoBehaviour {
 	/// <param name="fadetime">
 	/// How long the fade to the new volume should take
 	/// </param>
-	public void PlayBackground(int idx, float fadetime, float vol, bool loop) {
+	public void PlayBackground(int idx, float fadetime, float vol, bool loop = true) {
 		float noisyVol = 1f;
 		vol = vol * noisyVol;
 		
