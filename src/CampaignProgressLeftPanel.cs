@@ -120,6 +120,6 @@ public class CampaignProgressLeftPanel : UIControlHandler {
 	
 	private void UpdatePanelWithLevelInfo(int level, string titleFromXml)
 	{
-
+		if(titleLabel!=null) {titleLabel.text = titleFromXml;}
 	}
 }

@@ -40,7 +40,6 @@ public class CampaignProgressScreen : GameScreen
 		{
 			available = 1000;
 		}
-		available=5;
 		
 		for(int i=0; i<galaxyButtons.Count; i++) 
 		{

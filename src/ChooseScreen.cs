@@ -112,7 +112,7 @@ public class ChooseScreen : GameScreen
 		
 		if(jump_button!=null && jump_button.IsPressed())
 		{
-
+			game.StartJumpGame(selectedCharacter, name, rarity, songConfig, selectedCharacter);
 		}
 		
 		return base.Update(elapsed);

@@ -52,8 +52,8 @@ public class Collectable
 
 	public Vector2 CentrePos()
 	{
-		// Offset by width on x and by the height on y.
-		return new Vector2(position.x + width, position.y - width * depthPerc);
+		// Half the width right and half the height down from the top left.
+		return new Vector2(position.x + width * 0.5f, position.y - width * depthPerc * 0.5f);
 	}
 
 	public void AddControl()
@@ -290,7 +290,7 @@ public class CompetitionScreen : GameScreen
 	public void AddCoinPopup(string message, int bonusCoins)
 	{
 		// Owning the doubler purchase doubles every coin reward and changes the message.
-		bool doubler = InAppPurchaseManager.Get().GetPurchasedQuantity("com.priralin.monsterjump.iap3") > 0;
+		bool doubler = InAppPurchaseManager.Get().GetPurchasedQuantity(IAPScreen.coinDoublerItemId) > 0;
 
 		string str = "";
 
@@ -327,7 +327,7 @@ public class CompetitionScreen : GameScreen
 		if (data == null)
 			return false;
 		
-		bool doubler = InAppPurchaseManager.Get().GetPurchasedQuantity("com.priralin.monsterjump.iap3") > 0;			
+		bool doubler = InAppPurchaseManager.Get().GetPurchasedQuantity(IAPScreen.coinDoublerItemId) > 0;			
 
 		if(Middleware.GetAppStore()==AppStore.Amazon)
 			return false;				

@@ -688,8 +688,8 @@ public class game : MonoBehaviour
 
 
     /// <summary>
-    /// The score is in hundredths of a second. The fraction is not zero-padded, so 1205 shows as
-    /// "12.5". Leading spaces give a rough right alignment by digit count.
+    /// The score is in hundredths of a second. The fraction is zero-padded, so 1205 shows as
+    /// "12.05". Leading spaces give a rough right alignment by digit count.
     /// </summary>
     public static string ScoreToString(int score)
     {
@@ -697,7 +697,7 @@ public class game : MonoBehaviour
 
         float tScore = score * 0.01f;
         int numSecs = (int)tScore;
-        int numMilli = score - (100 * numSecs);
+        string numMilli = (score - (100 * numSecs)).ToString("00");
 
         if (numSecs < 0)
             numSecs = 0;
@@ -766,10 +766,16 @@ public class game : MonoBehaviour
     /// </summary>
     void Update()
     {
+        CheckScreenRes();
+
         if (firstUpdate)
         {
             DebugMenu.OnMenuOption _nextMonsterCallback = new DebugMenu.OnMenuOption(DebugMenuGetCoins);
             DebugMenu.AddMenuOption(_nextMonsterCallback, "Game");
+            DebugMenu.AddMenuOption(new DebugMenu.OnMenuOption(DebugMenuNextBell), "Game");
+            DebugMenu.AddMenuOption(new DebugMenu.OnMenuOption(DebugMenuPrevBell), "Game");
+            DebugMenu.AddMenuOption(new DebugMenu.OnMenuOption(DebugMenuEasyStars), "Game");
+            DebugMenu.AddMenuOption(new DebugMenu.OnMenuOption(DebugMenuABUser), "Game");
             firstUpdate = false;
         }
 

@@ -122,12 +122,12 @@ public abstract class GameScreen : Messenger
 			// overFade pushes alpha past 1 so the black frame is reached.
 			fadeAlpha *= (1+overFade);
 			currentFadeTime += elapsed;
-			// Waits for both the time to pass and one fully black frame before calling OnFadedOut,
-			// then holds at the end.
+			// Waits for both the time to pass and one fully black frame, holds the clock at the end,
+			// then calls OnFadedOut, which may start a new fade.
 			if(currentFadeTime > fadeOutTime && hadBlackRender)
 			{
-				OnFadedOut(fadeOutOption);
 				currentFadeTime = fadeOutTime;
+				OnFadedOut(fadeOutOption);
 			}
 		}
 		else if (fadeInTime > 0.0f)

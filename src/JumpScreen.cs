@@ -406,11 +406,10 @@ public class JumpScreen : CompetitionScreen
         if (collectables[nextCollect] != null)
         {
             collectables[nextCollect].RemoveControl();
+            collectables[nextCollect].typeIdx = idx;
         }
         else
         {
-            // A reused slot keeps its original Collectable, so idx only takes effect when a slot
-            // is created for the first time.
             collectables[nextCollect] = new Collectable(idx, this);
         }
 
@@ -466,7 +465,7 @@ public class JumpScreen : CompetitionScreen
                         // holeSkip. The first holeSize columns after that get no ground, and the
                         // rest of the countdown does. With skip 10 and size 2, that is two empty
                         // columns, then eight ground columns before the next roll.
-                        if (holeDist <= (holeSkip - holeSize))
+                        if (holeDist < (holeSkip - holeSize))
                         {
                             AddPlatform(new Vector2(platformsAddedTo, 0.1f + j * levelHeight));
                         }

@@ -51,7 +51,7 @@ public class ListScreen : GameScreen
 			for (int i = 0; i < menuOptions.Length; i++) {
 				if (menuOptions[i].cost > 100)
 					menuOptions[i].cost -= 50;
-				if (menuOptions[i].cost > 250)
+				if (menuOptions[i].cost >= 250)
 					menuOptions[i].cost -= 100;
 				if (menuOptions[i].cost > 350)
 					menuOptions[i].cost = 350;

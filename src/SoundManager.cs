@@ -179,6 +179,7 @@ public class SoundManager : MonoBehaviour {
 				// A request for the track already playing cancels any pending switch and keeps it
 				// playing.
 				totalFadeTime = -1f; // cancel any fading
+				requestedBackIdx = playingBackIdx;
 			} else {
 				totalFadeTime = fadetime; currFadetime = fadetime; // record stuff
 				requestedVolume = vol;
