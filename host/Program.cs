@@ -123,14 +123,17 @@ public static class Program
                 break;
             case "click":
             case "drag":
-                UIControl control = Find(words[1]);
+                // A name may hold spaces: it runs to the end of the line, or up to a drag's distance.
+                int nameWords = words[0] == "drag" ? words.Length - 2 : words.Length - 1;
+                string name = string.Join(" ", words, 1, nameWords);
+                UIControl control = Find(name);
                 if (control == null)
                 {
-                    Console.WriteLine("No visible control named " + words[1]);
+                    Console.WriteLine("No visible control named " + name);
                     break;
                 }
                 Rect r = control.ComputeFinalDimensions();
-                Press(r.x + r.width / 2, r.y + r.height / 2, words[0] == "drag" ? float.Parse(words[2]) : 0);
+                Press(r.x + r.width / 2, r.y + r.height / 2, words[0] == "drag" ? float.Parse(words[words.Length - 1]) : 0);
                 break;
             case "key":
                 Player.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
