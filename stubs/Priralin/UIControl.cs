@@ -11,7 +11,7 @@ public class UIControl
     public bool visible = true;
     public bool enabled = true;
     public UIControl parent;
-    protected Rect m_Rect;
+    protected internal Rect m_Rect;
 
     /// <summary>
     /// True when this control and every parent above it are visible.
