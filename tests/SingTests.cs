@@ -1,0 +1,34 @@
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class SingTests
+{
+    [Fact]
+    public void LanePressesHitOrMissAndTheEmptiedLifeBarBringsTheRetryPopup()
+    {
+        Play.Start("game");
+        Play.Do("wait 1");
+        SongConfig config = new SongConfig();
+        config.timeAdjuster = 1.0;
+        config.songButtonAdjust = 5.0;
+        config.hitSound = "Bell";
+        // What the choose screen's Sing button calls.
+        game.StartMusicGame(0, 0, config, "Blob", 3);
+
+        // Tune 0's first note, on lane 1, is at the line after 3 seconds; no note near lane 4.
+        Play.Do("wait 3", "click PressButton_1", "wait 0.1");
+        string screen = Play.Screen();
+        Assert.Contains("XP: 1", screen);
+        Assert.DoesNotContain("Cross_Image", screen);
+        Play.Do("click PressButton_4");
+        Assert.Contains("Cross_Image", Play.Screen());
+
+        // Survival is timed by the system clock, so some real time passes before the notes run out.
+        Thread.Sleep(500);
+        Play.Do("wait 15");
+        Assert.Contains("\"Best Time For Blob!!", Play.Screen());
+        Assert.True(PlayerPrefs.GetFloat("BestCharTime_0", 0) >= 0.25f);
+        Assert.DoesNotContain("Error", Play.Output);
+    }
+}
