@@ -13,8 +13,11 @@ public class SingTests
         config.timeAdjuster = 1.0;
         config.songButtonAdjust = 5.0;
         config.hitSound = "Bell";
-        // What the choose screen's Sing button calls.
-        game.StartMusicGame(0, 0, config, "Blob", 3);
+        game.GotoChooseScreen(0, 0, config, "Blob", 3);
+        Play.Do("wait 0.1");
+        Assert.Contains("\"   Sing\\n Best Time\\n --:--\"", Play.Screen());
+        Play.Do("click opt_sing_button");
+        Assert.Equal("SingScreen", game.CurrentScreen.GetType().Name);
 
         // Tune 0's first note, on lane 1, is at the line after 3 seconds; no note near lane 4.
         Play.Do("wait 3", "click PressButton_1", "wait 0.1");
