@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,12 @@ public class JumpTests
         Assert.Contains("Store_Button_Again", Play.Screen());
         Assert.Equal(game.jumpScreen.goScore, PlayerPrefs.GetFloat("BestCharDist_0", 0f));
         Assert.DoesNotContain("Error", Play.Output);
+
+        // Again (past the advert notice) starts a new run that fades in over 1.1 s, not behind black.
+        Play.Do("click Store_Button_Again", "wait 3.5", "click Store_Button_MissOut", "wait 0.7");
+        Assert.True(game.jumpScreen.goScore < 1f);
+        Play.Do("wait 1.2");
+        Assert.Equal(-1f, typeof(GameScreen).GetField("fadeAlpha", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.jumpScreen));
     }
 
     /// <summary>
