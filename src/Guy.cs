@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The monster singing on the stage left of the fretboard. Its picture is tinted by the stage
-/// lights, and each hit note makes it bounce once while it is performing.
+/// lights, and each hit note makes it bounce once while it is performing. JumpGuy shares its picture.
 /// </summary>
 public class Guy
 {
@@ -12,7 +12,7 @@ public class Guy
     public int CurrentPerson = 0;
     public bool Going = false;
 
-    private UIControl_TextureRegion currentControl = null;
+    protected UIControl_TextureRegion currentControl = null;
     private float bounceTimer = 0.0f;
 
     public void AddControl()
@@ -46,7 +46,7 @@ public class Guy
     /// <summary>
     /// The bounce only plays while the guy is performing; once the run is over he stands still.
     /// </summary>
-    public void Update(float elapsed, Color colour)
+    public virtual void Update(float elapsed, Color colour)
     {
         if (!Going)
         {
@@ -66,7 +66,7 @@ public class Guy
     /// bar. The bounce rises and falls linearly, peaking halfway through at BOUNCE_HEIGHT of the
     /// screen height.
     /// </summary>
-    public void UpdateControl(Color colour)
+    public virtual void UpdateControl(Color colour)
     {
         if (currentControl == null)
         {

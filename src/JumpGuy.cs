@@ -5,7 +5,7 @@ using UnityEngine;
 /// from the bottom, at the runner's centre. It runs right, falls, stands on the tops of the jump
 /// screen's platforms and jumps on a tap.
 /// </summary>
-public class JumpGuy
+public class JumpGuy : Guy
 {
     /// <summary>
     /// GRAVITY in screen heights per second squared, JUMP_SPEED in screen heights per second. The
@@ -25,15 +25,12 @@ public class JumpGuy
     public float aimSpeed;
     public float halfSize = 0.05f;
     public string soundName;
-    public int CurrentPerson;
-    public bool Going;
 
     private float speed;
     private float ySpeed;
     private int airJumps;
     private bool standing;
 
-    private UIControl_TextureRegion currentControl;
     private AudioClip jumpNoise;
     private AudioSource audioSource;
 
@@ -46,32 +43,10 @@ public class JumpGuy
         standing = false;
     }
 
-    public void AddControl()
-    {
-        if (currentControl != null)
-        {
-            return;
-        }
-
-        currentControl = UIControlFactory.Instance().CreateControl("Character_" + CurrentPerson) as UIControl_TextureRegion;
-        UISystem.AddControl(currentControl);
-    }
-
-    public void RemoveControl()
-    {
-        if (currentControl == null)
-        {
-            return;
-        }
-
-        UISystem.RemoveControl(currentControl);
-        currentControl = null;
-    }
-
     /// <summary>
     /// The camera keeps the runner 0.2 of the screen width from the left edge.
     /// </summary>
-    public void UpdateControl(Color colour)
+    public override void UpdateControl(Color colour)
     {
         float size = 2f * halfSize * Screen.height;
 
@@ -108,7 +83,7 @@ public class JumpGuy
         }
     }
 
-    public void Update(float elapsed, Color colour)
+    public override void Update(float elapsed, Color colour)
     {
         if (Going)
         {
