@@ -42,11 +42,7 @@ public class CoinPopupTests
         Play.Do("wait 1", "size 800 600");
         Assert.Contains("Store_Topbox [0,0 800x", Play.Screen());
 
-        SongConfig config = new SongConfig();
-        config.timeAdjuster = 1.0;
-        config.songButtonAdjust = 5.0;
-        config.hitSound = "Bell";
-        game.StartMusicGame(0, 0, config, "Blob", 3);
+        game.StartMusicGame(0, 0, Play.SingConfig(), "Blob", 3);
         Play.Do("wait 1");
         Assert.DoesNotContain("Store_Button_Again", Play.Screen());
         Play.Do("focus off", "wait 1.2");

@@ -30,6 +30,18 @@ public static class Play
     }
 
     /// <summary>
+    /// The tune settings a test starts Blob's sing run with.
+    /// </summary>
+    public static SongConfig SingConfig()
+    {
+        SongConfig config = new SongConfig();
+        config.timeAdjuster = 1.0;
+        config.songButtonAdjust = 5.0;
+        config.hitSound = "Bell";
+        return config;
+    }
+
+    /// <summary>
     /// All the run has printed so far.
     /// </summary>
     public static string Output

@@ -9,11 +9,7 @@ public class SingTests
     {
         Play.Start("game");
         Play.Do("wait 1");
-        SongConfig config = new SongConfig();
-        config.timeAdjuster = 1.0;
-        config.songButtonAdjust = 5.0;
-        config.hitSound = "Bell";
-        game.GotoChooseScreen(0, 0, config, "Blob", 3);
+        game.GotoChooseScreen(0, 0, Play.SingConfig(), "Blob", 3);
         Play.Do("wait 0.1");
         Assert.Contains("\"   Sing\\n Best Time\\n --:--\"", Play.Screen());
         Play.Do("click opt_sing_button");
