@@ -402,12 +402,12 @@ public class CompetitionScreen : GameScreen
 		int payedLevel = PlayerPrefs.GetInt("PayedLevel_"+charIdx, 1);
 
 		// Pays one level per call; several unpaid levels are paid over later calls, each with the
-		// bonus for currentLevel.
+		// bonus for the level it pays.
 		if (currentLevel > payedLevel)		
 		{
 			int coinBase = 25;
 
-			switch(currentLevel)
+			switch(payedLevel + 1)
 			{
 				
 				case 5:

@@ -83,8 +83,8 @@ public class game : MonoBehaviour
     public static System.Random GeneralRandom = new System.Random(1984);
     public static System.Random CheckRandom = new System.Random(1984);
     
-    private int _scx = Screen.width;
-    private int _scy = Screen.height;
+    private int _scx;
+    private int _scy;
 
 	private static int currentSong = 0;
 
@@ -182,6 +182,8 @@ public class game : MonoBehaviour
     public LevelInfo[] levelInfos;
     void Start()
     {
+        _scx = Screen.width;
+        _scy = Screen.height;
         int prefsVersion = PlayerPrefs.GetInt("Prefs_Version", 0);
         // Stored data older than PREFS_VERSION is wiped completely, including the A/B group and
         // purchases counter. This must run before InitialiseABTests so the group is reassigned

@@ -122,11 +122,11 @@ public abstract class GameScreen : Messenger
 			// overFade pushes alpha past 1 so the black frame is reached.
 			fadeAlpha *= (1+overFade);
 			currentFadeTime += elapsed;
-			// Waits for both the time to pass and one fully black frame, holds the clock at the end,
-			// then calls OnFadedOut, which may start a new fade.
+			// Waits for both the time to pass and one fully black frame, ends the fade, then calls
+			// OnFadedOut once, which may start a new fade.
 			if(currentFadeTime > fadeOutTime && hadBlackRender)
 			{
-				currentFadeTime = fadeOutTime;
+				fadeOutTime = -1; currentFadeTime = 0;
 				OnFadedOut(fadeOutOption);
 			}
 		}

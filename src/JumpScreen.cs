@@ -732,6 +732,7 @@ public class JumpScreen : CompetitionScreen
 
         holeDist = 0;
         holeSkip = 0;
+        nextStarPos = -10000f;
 
         ClearPlatforms();
         ClearUpgrades();

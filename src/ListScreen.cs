@@ -170,10 +170,10 @@ public class ListScreen : GameScreen
             return true;
         }
 
-		if (UISystem.ButtonClicked("Store_Button_Buy")) {
-			// Ownership is saved before coins are deducted. The cost comes from the last option
-			// matching the character, and stays 0 if none matches. A missing coin total counts as
-			// 150.
+		if (UISystem.ButtonClicked("Store_Button_Buy") && !PlayerPrefs.HasKey("Character_Owned" + selectedCharacter)) {
+			// Ownership is saved before coins are deducted, so a second press during the fade-out
+			// does not pay again. The cost comes from the last option matching the character, and
+			// stays 0 if none matches. A missing coin total counts as 150.
 			PlayerPrefs.SetInt("Character_Owned" + selectedCharacter, 1);
 			SoundManager.The().PlaySFX(SoundManager.SFX_POSITIVE2,1, true, 0);
 			int cost = 0;
@@ -367,7 +367,7 @@ public class ListScreen : GameScreen
 			UISystem.AddControl(totalCoins);
 			totalCoins.SetPos(topBox.GetDimensions().height * 1.4f + Screen.width * 0.05f, Screen.height * 0.1f);
         	totalCoins.SetFontSize(size);
-			int money = PlayerPrefs.GetInt("Total_Coins", 0);
+			int money = PlayerPrefs.GetInt("Total_Coins", 150);
 			string amountText = "Coins: " + money;
         	totalCoins.SetText(amountText);
 			ctrl_Coins = totalCoins;

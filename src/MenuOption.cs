@@ -182,6 +182,7 @@ public class MenuOption
 				}
 				this.ctrl_Description.SetText(text);
 				float starSize = this.ctrl_Button.Height() * 0.2f;
+				float iconWidth = (this.ctrl_Icon != null) ? this.ctrl_Icon.Width() : 0f;
 				this.ctrl_Stars = this.CreateStarsFront(starSize, this.characterIndex);
 				for (int i = 0; i < 4; i++)
 				{
@@ -189,7 +190,7 @@ public class MenuOption
 					// Centres the four stars in the space right of the icon. With width 400, icon
 					// 80 and starSize 20, the gap is (400-80-80)/2 = 120, so the first star sits
 					// at x 200.
-					float pixelX = (this.ctrl_Button.Width() - this.ctrl_Icon.Width() - starSize * 4f) / 2f + starSize * (float)i + this.ctrl_Icon.Width();
+					float pixelX = (this.ctrl_Button.Width() - iconWidth - starSize * 4f) / 2f + starSize * (float)i + iconWidth;
 					float pixelY = this.ctrl_Button.Height() - starSize - 3f;
 					this.ctrl_Stars[i].SetPos(pixelX, pixelY);
 				}

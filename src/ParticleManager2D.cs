@@ -62,10 +62,12 @@ public class ParticleManager2D
 
         while (currBut != null)
         {
-            // Next is read before removal, because removal clears it.
+            // Next is read before removal, because removal clears it. Expiring the particle takes
+            // its image out of the UI system and then removes it from the layer.
             nextBut = currBut.Next;
 
-            RemoveParticle(currBut);
+            currBut.Timer = -1f;
+            currBut.Update(0f);
 
             currBut = nextBut;
         }

@@ -275,7 +275,7 @@ public class SingScreen : CompetitionScreen
         {
             crowdControl.SetDimensions(dims);
             game.SetNoStretchUVs(crowdControl, 1280, 720, UnityEngine.Screen.width, UnityEngine.Screen.height);
-            crowdControl.SetPos(crowdControl.GetPos().x, crowdControl.GetPos().y);
+            crowdControl.SetPos(crowdControl.GetPos().x, crowdControl.GetPos().y + UnityEngine.Screen.height * 0.15f);
         }
 
 		if (fretboardControl != null)
@@ -450,7 +450,7 @@ public class SingScreen : CompetitionScreen
             // pattern repeats for each field.
             string text = stream.ReadLine();
             text = stream.ReadLine();
-            float t = (float)System.Convert.ToDouble(text);
+            float t = (float)System.Convert.ToDouble(text, System.Globalization.CultureInfo.InvariantCulture);
 
             totalTime += t;
             text = stream.ReadLine();
@@ -473,7 +473,7 @@ public class SingScreen : CompetitionScreen
 
             string text = stream.ReadLine();
             text = stream.ReadLine();
-            float t = (float)System.Convert.ToDouble(text);
+            float t = (float)System.Convert.ToDouble(text, System.Globalization.CultureInfo.InvariantCulture);
 
             text = stream.ReadLine();
             text = stream.ReadLine();
@@ -483,7 +483,7 @@ public class SingScreen : CompetitionScreen
             {
                 text = stream.ReadLine();
                 text = stream.ReadLine();
-                float buttonTime = (float)System.Convert.ToDouble(text);
+                float buttonTime = (float)System.Convert.ToDouble(text, System.Globalization.CultureInfo.InvariantCulture);
 
                 text = stream.ReadLine();
                 text = stream.ReadLine();
@@ -562,7 +562,7 @@ public class SingScreen : CompetitionScreen
 
         string text = stream.ReadLine();
         text = stream.ReadLine();
-        totalTime = (float)System.Convert.ToDouble(text);
+        totalTime = (float)System.Convert.ToDouble(text, System.Globalization.CultureInfo.InvariantCulture);
 
         text = stream.ReadLine();
         text = stream.ReadLine();
@@ -574,7 +574,7 @@ public class SingScreen : CompetitionScreen
         {
             text = stream.ReadLine();
             text = stream.ReadLine();
-            float buttonTime = (float)System.Convert.ToDouble(text);
+            float buttonTime = (float)System.Convert.ToDouble(text, System.Globalization.CultureInfo.InvariantCulture);
 
             text = stream.ReadLine();
             text = stream.ReadLine();

@@ -222,6 +222,7 @@ public class SoundManager : MonoBehaviour {
 		
 		if (clip == null) {
 			Debug.LogError("Error loading music " + sndName);
+			requestedBackIdx = playingBackIdx; // drop the request, so it is not retried every frame
 			return false;
 		}
 		

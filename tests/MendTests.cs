@@ -41,4 +41,39 @@ public class MendTests
         }
         Assert.Equal(JumpScreen.COLLECTABLE_TYPE_MAGNET, jump.collectables[0].typeIdx);
     }
+
+    private class CountingScreen : GameScreen
+    {
+        public int fadedOut = 0;
+
+        public override void OnFadedOut(int option)
+        {
+            fadedOut++;
+        }
+    }
+
+    [Fact]
+    public void AFinishedFadeOutCallsOnFadedOutOnce()
+    {
+        CountingScreen screen = new CountingScreen();
+        screen.Init();
+        screen.FadeOut(0.1f);
+        for (int i = 0; i < 30; i++)
+        {
+            screen.Update(1f / 60f);
+            screen.OnGUI();
+        }
+        Assert.Equal(1, screen.fadedOut);
+    }
+
+    [Fact]
+    public void AskingForThePlayingTrackCancelsAPendingSwitch()
+    {
+        Play.Start("game");
+        Play.Do("wait 1");
+        SoundManager.The().PlayBackground(1, 1f, 0.6f);
+        SoundManager.The().PlayBackground(0, 1f, 0.6f);
+        Play.Do("wait 2");
+        Assert.Contains("music: AdventuresOfChampions", Play.Screen());
+    }
 }

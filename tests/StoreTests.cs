@@ -14,11 +14,21 @@ public class StoreTests
 
         Play.Do("click Button_Blob", "wait 0.2");
         Assert.Contains("\"Rarity:3\"", Play.Screen());
-        Play.Do("click Store_Button_Buy", "wait 2");
+        // A second press during the fade-out pays nothing more.
+        Play.Do("click Store_Button_Buy", "click Store_Button_Buy", "wait 2");
         Assert.Equal("ZooScreen", game.CurrentScreen.GetType().Name);
         Assert.Contains("Button_Blob", Play.Screen());
         Assert.Equal(50, PlayerPrefs.GetInt("Total_Coins", 0));
         Assert.DoesNotContain("Error", Play.Output);
+
+        // A monster with no icon gets its stars in the middle of its button.
+        MenuOption option = new MenuOption();
+        option.name = "Nib";
+        option.description = "Tiny";
+        option.characterIndex = 0;
+        option.CreateUI(0f, UIControlFactory.Instance().CreateControl("Store_Scroller") as UIControl_Scroller, 0f, false);
+        UIControl0 button = UISystem.GetControlByName("Button_Nib");
+        Assert.Equal(button.Width() / 2f, option.ctrl_Stars[0].GetPos().x + button.Height() * 0.4f, 1);
     }
 
     [Fact]
