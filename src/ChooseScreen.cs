@@ -64,7 +64,7 @@ public class ChooseScreen : GameScreen
 		float fb = Screen.height * 0.07f;
 		starsLeft = RetryPopup.CreateStars(fb, selectedCharacter, bestTime, false);
 
-		for (int i = 0; i < 3; i++) 
+		for (int i = 0; i < game.MAX_STARS; i++) 
 		{
 			// Three stars in a row one star width apart, starting 0.2 screen heights from the
 			// left.
@@ -82,10 +82,10 @@ public class ChooseScreen : GameScreen
 		tc4.SetText(nText);
 		starsRight = RetryPopup.CreateStars(fb, selectedCharacter, farthestJump, true);
 
-		for (int i = 0; i < 3; i++) 
+		for (int i = 0; i < game.MAX_STARS; i++) 
 		{
 			// Mirrors the left row: the three stars end 0.2 screen heights from the right edge.
-			starsRight[i].SetPos(Screen.width - Screen.height*0.2f -3*fb + fb * (i + 0), Screen.height*0.5f);
+			starsRight[i].SetPos(Screen.width - Screen.height*0.2f -game.MAX_STARS*fb + fb * (i + 0), Screen.height*0.5f);
 			starsRight[i].SetZOffset(0);
 		}
 	}

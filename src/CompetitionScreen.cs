@@ -264,7 +264,7 @@ public class CompetitionScreen : GameScreen
 
 	public override void YayPressed(bool sell) 
 	{		
-		SoundManager.The().PlaySFX(4, 1f, true, 0);
+		SoundManager.The().PlaySFX(SoundManager.SFX_POSITIVE1, 1f, true, 0);
 		if (sell)
 		{	
 			// The popup and all UI are torn down before going to the purchase screen.

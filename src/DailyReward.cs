@@ -50,7 +50,7 @@ public class DailyReward
 			popUp = null;
 			int bonusCoins = (day+1) * dailyAmount;
 			PlayerPrefs.SetInt("Total_Coins", PlayerPrefs.GetInt ("Total_Coins", 0) + bonusCoins);	
-			SoundManager.The().PlaySFX(3, 1f, true, 0);																				
+			SoundManager.The().PlaySFX(SoundManager.SFX_POSITIVE0, 1f, true, 0);																				
 		}
 	}
 }

@@ -486,9 +486,9 @@ public class game : MonoBehaviour
     }
 
     /// <summary>
-    /// The star count is time divided by a per-character threshold, capped at MAX_STARS' value of
-    /// 3. For example, 130 for a character above 9 (threshold 100) gives 1 star. The easy stars
-    /// cheat makes the threshold 1.
+    /// The star count is time divided by a per-character threshold, capped at MAX_STARS. For
+    /// example, 130 for a character above 9 (threshold 100) gives 1 star. The easy stars cheat
+    /// makes the threshold 1.
     /// </summary>
     public static int CalcStarCountTime(float time, int character)
     {
@@ -507,7 +507,7 @@ public class game : MonoBehaviour
             min_stars = 1.0f;
 
         int ret = (int)(time / min_stars);
-        return Mathf.Min(3, ret);
+        return Mathf.Min(MAX_STARS, ret);
     }
 
     /// <summary>
@@ -549,7 +549,7 @@ public class game : MonoBehaviour
             min_stars = 1.0f;
 
         int ret = (int)(dist / min_stars);
-        return Mathf.Min(3, ret);
+        return Mathf.Min(MAX_STARS, ret);
     }
 
     public static void GoToStore(float time)

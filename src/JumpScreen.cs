@@ -762,7 +762,7 @@ public class JumpScreen : CompetitionScreen
         // The voice prompt plays only until any run has reached a displayed distance of 40.
         if (PlayerPrefs.GetFloat("BestAnyDist", 0f) < 40f)
         {
-            SoundManager.The().PlayVoice(3);
+            SoundManager.The().PlayVoice(SoundManager.PART_JUMP_INTRO);
             SoundManager.The().ChangeVolume(0.1f, 0.5f);
         }
     }
@@ -1236,7 +1236,7 @@ public class JumpScreen : CompetitionScreen
                             // 1000 is a move target outside the upgrade slot range 0..5.
                             collectables[i].StartMoving(1000);
 
-                            SoundManager.The().PlaySFX(0, 1f, false, pitchCollect);
+                            SoundManager.The().PlaySFX(SoundManager.SFX_SMALLCOLLECT, 1f, false, pitchCollect);
 
                             ++pitchCollect;
 
@@ -1266,7 +1266,7 @@ public class JumpScreen : CompetitionScreen
 
                             AddCollectableText(currentUpgrades[upIdx].typeIdx);
 
-                            SoundManager.The().PlaySFX(4, 1f, true, 0);
+                            SoundManager.The().PlaySFX(SoundManager.SFX_POSITIVE1, 1f, true, 0);
                         }
                     }
                     else if (magRange > 0f && yMag < magRange && xMag < magRange)

@@ -54,7 +54,7 @@ public class RetryPopup
     /// </summary>
     public static UIControl_TextureRegion[] CreateStars(float starSize, int person, float bestTime, bool jumpScreen)
     {
-        UIControl_TextureRegion[] stars = new UIControl_TextureRegion[3];
+        UIControl_TextureRegion[] stars = new UIControl_TextureRegion[game.MAX_STARS];
         int count = 0;
 
         if (jumpScreen)
@@ -62,7 +62,7 @@ public class RetryPopup
         else
             count = game.CalcStarCountTime(bestTime, person);
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < game.MAX_STARS; i++)
         {
             if (i + 1 <= count)
             {
@@ -169,13 +169,13 @@ public class RetryPopup
 
             if (stars != null)
             {
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < game.MAX_STARS; i++)
                 {
                     if (stars[i] != null)
                     {
                         // Stars are centred across the background's width, whatever position was
                         // set when they were made.
-                        stars[i].SetPos(backControl.GetPos().x + ((backControl.Width() - (3.0f * starSize)) / 2) + (starSize * i), Screen.height * 0.6f);
+                        stars[i].SetPos(backControl.GetPos().x + ((backControl.Width() - (game.MAX_STARS * starSize)) / 2) + (starSize * i), Screen.height * 0.6f);
                         stars[i].SetZOffset(0.0f);
                     }
                 }
@@ -223,7 +223,7 @@ public class RetryPopup
 
         if (stars != null)
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < game.MAX_STARS; i++)
             {
                 if (stars[i] != null)
                 {

@@ -690,11 +690,11 @@ public class SingScreen : CompetitionScreen
 
         SoundManager.The().ClearTimers();
 
-        // Players whose best survival time is under 35 seconds hear voice 2 with the volume
+        // Players whose best survival time is under 35 seconds hear the intro voice with the volume
         // lowered.
         if (UnityEngine.PlayerPrefs.GetFloat("BestAnyTime", 0.0f) < 35.0f)
         {
-            SoundManager.The().PlayVoice(2);
+            SoundManager.The().PlayVoice(SoundManager.PART_INTRO);
             SoundManager.The().ChangeVolume(LIFE_LOSS_PER_MISS, 0.5f);
         }
 

@@ -111,7 +111,7 @@ public class SoundManager : MonoBehaviour {
 				// Forced starts cycle round-robin through channels 0 to 5, whatever each one is
 				// playing.
 				sourceToPlay = playingSfx[forceIdx++];
-				if (forceIdx >= 6) { forceIdx = 0; } // wrap around
+				if (forceIdx >= NUM_SFX_CHANNELS) { forceIdx = 0; } // wrap around
 				// A looping channel is never interrupted, so the forced sound is dropped, but
 				// forceIdx has already advanced.
 				if (sourceToPlay.loop) { return; } // bad design, dont stop a looping sound

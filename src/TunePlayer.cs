@@ -12,7 +12,7 @@ public class TunePlayer : MonoBehaviour
 	private AudioClip hitNoise;
 	private AudioClip missNoise;
 	public string hitSoundName;
-	private AudioSource[] audioSource = new AudioSource[6];
+	private AudioSource[] audioSource = new AudioSource[NUM_SOURCES];
 	private int currentTune;
 	private int currentNoise;
 	private bool bNeedsLoad = true;
@@ -61,7 +61,7 @@ public class TunePlayer : MonoBehaviour
 		{
 			GameObject gameObject = new GameObject("TunePlayer");
 			TunePlayer.instance = gameObject.AddComponent<TunePlayer>();
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < NUM_SOURCES; i++)
 			{
 				TunePlayer.instance.audioSource[i] = gameObject.AddComponent<AudioSource>();
 			}
@@ -127,7 +127,7 @@ public class TunePlayer : MonoBehaviour
 		// and reused.
 		if (this.playOver)
 		{
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < NUM_SOURCES; i++)
 			{
 				if (!this.audioSource[i].isPlaying)
 				{
