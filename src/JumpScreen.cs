@@ -663,9 +663,7 @@ public class JumpScreen : CompetitionScreen
     {
         int bg = 1;
 
-        // Some character indices are compared against collectable constants; those act only as the
-        // numbers 10 to 12 here.
-        if (idx == 2 || idx == 8 || idx == COLLECTABLE_TYPE_TRIPPLE)
+        if (idx == 2 || idx == 8 || idx == 12)
         {
             bg = 2;
         }
@@ -673,11 +671,11 @@ public class JumpScreen : CompetitionScreen
         {
             bg = 3;
         }
-        else if (idx == 5 || idx == 9 || idx == COLLECTABLE_TYPE_SPECIAL)
+        else if (idx == 5 || idx == 9 || idx == 10)
         {
             bg = 4;
         }
-        else if (idx == 3 || idx == 4 || idx == COLLECTABLE_TYPE_HEART)
+        else if (idx == 3 || idx == 4 || idx == 11)
         {
             bg = 5;
         }
@@ -689,7 +687,7 @@ public class JumpScreen : CompetitionScreen
     {
         int plat = 1;
 
-        if (idx == 2 || idx == 10 || idx == COLLECTABLE_TYPE_MAGNET)
+        if (idx == 2 || idx == 10 || idx == 13)
         {
             plat = 2;
         }
@@ -697,11 +695,11 @@ public class JumpScreen : CompetitionScreen
         {
             plat = 3;
         }
-        else if (idx == 5 || idx == COLLECTABLE_TYPE_TRIPPLE)
+        else if (idx == 5 || idx == 12)
         {
             plat = 4;
         }
-        else if (idx == 4 || idx == 6 || idx == 9 || idx == COLLECTABLE_TYPE_HEART)
+        else if (idx == 4 || idx == 6 || idx == 9 || idx == 11)
         {
             plat = 5;
         }
@@ -755,9 +753,8 @@ public class JumpScreen : CompetitionScreen
         AddStartControls();
         UpdateChances();
 
-        // Fading in over the look-ahead distance; the first CheckPlatformAdd in Update fills the
-        // screen.
-        FadeIn(PLATFORM_ADD_AHEAD, -1);
+        // The first CheckPlatformAdd in Update fills the screen while it fades in.
+        FadeIn(1.1f, -1);
 
         // The voice prompt plays only until any run has reached a displayed distance of 40.
         if (PlayerPrefs.GetFloat("BestAnyDist", 0f) < 40f)
@@ -1017,7 +1014,7 @@ public class JumpScreen : CompetitionScreen
 
     public bool IsSpecialBounce()
     {
-        if (theGuy.CurrentPerson == 3 || theGuy.CurrentPerson == COLLECTABLE_TYPE_SPECIAL)
+        if (theGuy.CurrentPerson == 3 || theGuy.CurrentPerson == 10)
         {
             return true;
         }
@@ -1027,7 +1024,7 @@ public class JumpScreen : CompetitionScreen
 
     public bool IsSpecialMagnet()
     {
-        if (theGuy.CurrentPerson == 4 || theGuy.CurrentPerson == COLLECTABLE_TYPE_HEART)
+        if (theGuy.CurrentPerson == 4 || theGuy.CurrentPerson == 11)
         {
             return true;
         }
@@ -1037,7 +1034,7 @@ public class JumpScreen : CompetitionScreen
 
     public bool IsSpecialAwesome()
     {
-        if (theGuy.CurrentPerson == COLLECTABLE_TYPE_TRIPPLE || theGuy.CurrentPerson == COLLECTABLE_TYPE_MAGNET)
+        if (theGuy.CurrentPerson == 12 || theGuy.CurrentPerson == 13)
         {
             return true;
         }
@@ -1086,7 +1083,7 @@ public class JumpScreen : CompetitionScreen
             }
             else if (this.IsSpecialAwesome() == true)
             {
-                if (charIdx == COLLECTABLE_TYPE_MAGNET)
+                if (charIdx == 13)
                 {
                     tx += "Hammer Time!";
                 }

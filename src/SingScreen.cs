@@ -249,7 +249,7 @@ public class SingScreen : CompetitionScreen
 
             // The fill is inset within the bar background, starting 5% in and spanning 90% of the
             // width. It is then scaled by the displayed life level.
-            Rect barFillDims = new Rect(barFillDimsOrg.x + barFillDimsOrg.width * LIFE_GAIN_PER_HIT, barFillDimsOrg.y + barFillDimsOrg.height * 0.08f, barFillDimsOrg.width * 0.9f, barFillDimsOrg.height * 0.85f);
+            Rect barFillDims = new Rect(barFillDimsOrg.x + barFillDimsOrg.width * 0.05f, barFillDimsOrg.y + barFillDimsOrg.height * 0.08f, barFillDimsOrg.width * 0.9f, barFillDimsOrg.height * 0.85f);
 
 
             barFillDims.width = barFillDims.width * scoreLevel;
@@ -263,7 +263,7 @@ public class SingScreen : CompetitionScreen
 
         if (stageControl != null)
         {
-            Color col = GetLightingResult(new Color(0.5f, 0.5f, 0.5f), LIFE_LOSS_PER_MISS, 0.4f);
+            Color col = GetLightingResult(new Color(0.5f, 0.5f, 0.5f), 0.1f, 0.4f);
 
             stageControl.SetDimensions(dims);
             stageControl.SetColour(col);
@@ -285,7 +285,7 @@ public class SingScreen : CompetitionScreen
 
 		if (scoreBoardControl != null)
 		{
-			scoreBoardControl.SetDimensions(new Rect(0, -5, game.GetFretboardStartX(), game.GetFretboardStartY() + MAX_BUTTON_OFFSET));
+			scoreBoardControl.SetDimensions(new Rect(0, -5, game.GetFretboardStartX(), game.GetFretboardStartY() + 10));
 		}
 
 		if (textControl != null)
@@ -318,7 +318,7 @@ public class SingScreen : CompetitionScreen
 
         if (stageControl != null)
         {
-            Color col = GetLightingResult(new Color(0.7f, 0.7f, 0.7f), LIFE_LOSS_PER_MISS, 0.4f);
+            Color col = GetLightingResult(new Color(0.7f, 0.7f, 0.7f), 0.1f, 0.4f);
             stageControl.SetColour(col);
         }
 
@@ -695,7 +695,7 @@ public class SingScreen : CompetitionScreen
         if (UnityEngine.PlayerPrefs.GetFloat("BestAnyTime", 0.0f) < 35.0f)
         {
             SoundManager.The().PlayVoice(SoundManager.PART_INTRO);
-            SoundManager.The().ChangeVolume(LIFE_LOSS_PER_MISS, 0.5f);
+            SoundManager.The().ChangeVolume(0.1f, 0.5f);
         }
 
         float offset = 0;
@@ -762,7 +762,7 @@ public class SingScreen : CompetitionScreen
         theGuy.AddControl();
 
 
-        Color col = GetLightingResult(new Color(CANT_MISS_TIME, CANT_MISS_TIME, CANT_MISS_TIME), LIFE_LOSS_PER_MISS, LIFE_LOSS_PER_MISS);
+        Color col = GetLightingResult(new Color(0.8f, 0.8f, 0.8f), 0.1f, 0.1f);
         theGuy.UpdateControl(col);
 
         AddStartControls();
@@ -1380,7 +1380,7 @@ public class SingScreen : CompetitionScreen
 
         if (SoundManager.The().playingBackIdx == 3)
         {
-            time = MOVE_OFF_END;
+            time = 2.5f;
         }
 
         SoundManager.The().PlayBackground(idx, time, cheerVolume, true);
@@ -1444,15 +1444,14 @@ public class SingScreen : CompetitionScreen
 
             goScore = 0.001f * System.Environment.TickCount - goStartTime;
 
-            // Logs one analytics event for each 30-second step of survival, using BUTTON_SIZE as
-            // the step, at 30, 60 and so on.
-            int current = (int)(goScore / BUTTON_SIZE);
+            // Logs one analytics event for each 30-second step of survival, at 30, 60 and so on.
+            int current = (int)(goScore / 30);
 
             if(current > lastAnalytic)
             {
                 lastAnalytic = current;
 
-                string analyticEvent = "â€‹SurvivedSeconds_" + (BUTTON_SIZE * current);
+                string analyticEvent = "â€‹SurvivedSeconds_" + (30 * current);
 
 				Analytics.LogEvent(analyticEvent);
             }
@@ -1473,7 +1472,7 @@ public class SingScreen : CompetitionScreen
 
         game.ParticleManager.UpdateAllParticles(elapsed);
 
-        Color col = GetLightingResult(new Color(CANT_MISS_TIME, CANT_MISS_TIME, CANT_MISS_TIME), 0.2f, LIFE_LOSS_PER_MISS);
+        Color col = GetLightingResult(new Color(0.8f, 0.8f, 0.8f), 0.2f, 0.1f);
         theGuy.Update(elapsed, col);
 
         UpdateMovingControls();
@@ -1503,7 +1502,7 @@ public class SingScreen : CompetitionScreen
                         val = 0.0f;
                     }
 
-                    crowdTimer = 0.3f + val * CANT_MISS_TIME;
+                    crowdTimer = 0.3f + val * 0.8f;
                 }
 
                 if (crowdFrame > 1)
