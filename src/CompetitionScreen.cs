@@ -138,7 +138,7 @@ public class Collectable
 			if (speed > maxSpeed)
 				speed = maxSpeed;
 
-			float speedMult = speed * (float)Screen.width;
+			float speedMult = speed * Screen.width;
 			// Snaps onto the target instead of overshooting on the last step.
 			if (newvMag < speedMult)
 			{

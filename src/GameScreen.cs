@@ -71,7 +71,7 @@ public abstract class GameScreen : Messenger
 		}
 		GUI.color = new Color(1, 1, 1, col);
 		
-		GUI.DrawTexture(new Rect(0, 0, (float)Screen.width, (float)Screen.height), 
+		GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), 
 		                fadeImage);
 		
 		GUI.color = new Color(1, 1, 1, 1);

@@ -129,7 +129,7 @@ public class JumpScreen : CompetitionScreen
     public void AddStartControls()
     {
         // Font size scales with screen width: 26 at 480 px and 56 at 1024 px.
-        int fontSize = (int)(26 + (((float)Screen.width - 480f)/544f) * 30);
+        int fontSize = (int)(26 + ((Screen.width - 480f)/544f) * 30);
 
         // The star line check sits inside the loop but only creates the control once, because it
         // is non-null after the first pass.
@@ -257,7 +257,7 @@ public class JumpScreen : CompetitionScreen
 
         for (int j = 1; j < 4; ++j)
         {
-            float checkPos = ((float)j) * starDist;
+            float checkPos = j * starDist;
 
             if (posOffset < checkPos)
             {
@@ -279,7 +279,7 @@ public class JumpScreen : CompetitionScreen
         float bgheight = dim.height;
         float bgwidth = backgrounds[0].GetDimensions().width;
         // Scales the background to screen height while keeping its aspect ratio.
-        float ratio = (float)Screen.height / bgheight;
+        float ratio = Screen.height / bgheight;
         bgheight *= ratio;
         bgwidth *= ratio;
 
@@ -315,7 +315,7 @@ public class JumpScreen : CompetitionScreen
             posOffset -= 1;
         }
 
-        float width = (float)Screen.height * 2f;
+        float width = Screen.height * 2f;
 
         backgrounds[0].SetDimensions(new Rect((width - bgwidth) / 2f - (width * posOffset), 0f, bgwidth, bgheight));
         // The second background sits one full width to the right of the first, so together they
@@ -328,7 +328,7 @@ public class JumpScreen : CompetitionScreen
         float star_ratio = lineWidth / lineHeight;
         starLinePos -= PosOffset();
 
-        starline.SetDimensions(new Rect(starLinePos * Screen.width, 0f, ((float)Screen.height) * star_ratio, Screen.height));
+        starline.SetDimensions(new Rect(starLinePos * Screen.width, 0f, Screen.height * star_ratio, Screen.height));
 
         // Once the line has scrolled a full screen off the left, the next threshold is targeted.
         if (starLinePos < -1f)
@@ -1186,7 +1186,7 @@ public class JumpScreen : CompetitionScreen
 
     public void AddCollectableText(int typeIdx)
     {
-        int fontSize = (int)(26 + (((float)Screen.width - 480f)/544f) * 30);
+        int fontSize = (int)(26 + ((Screen.width - 480f)/544f) * 30);
 
         if (upgradeText == null)
         {

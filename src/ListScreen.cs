@@ -205,7 +205,7 @@ public class ListScreen : GameScreen
         for( int i = 0; menuOptions != null && i < menuOptions.Length; i++ ) {
             if( menuOptions[ i ].Clicked() ) {
 				if (menuOptions[i].songIndex != -1) {
-	                selectedSong = (int)menuOptions[ i ].songIndex;
+	                selectedSong = menuOptions[ i ].songIndex;
 				}
 				// The UI is rebuilt only when the selection changes, because RecreateUI removes
 				// and recreates every control.

@@ -79,7 +79,7 @@ public class MenuOption
 			}
 			UISystem.AddControl(result[i]);
 			result[i].ScaleUnifomlyToPixels((int)starSize, UIControl0.Axis.Y);
-			float pixelX = starSize * (float)i;
+			float pixelX = starSize * i;
 			float pixelY = 0f;
 			result[i].SetPos(pixelX, pixelY);
 		}
@@ -106,7 +106,7 @@ public class MenuOption
 		Mathf.Clamp(uiScale, 0.5f, maxScale);
 		// Font size scales linearly with screen width: 480 px gives 22 and 1024 px gives 34.
 		// Widths below 480 go smaller still.
-		int fontSize = (int)(22f + (((float)Screen.width - 480f) / 544f) * 12f);
+		int fontSize = (int)(22f + ((Screen.width - 480f) / 544f) * 12f);
 		if (this.fromShop)
 		{
 			this.ctrl_Button = (UISystem.CreateAndAddControl("Store_Button_FromShop") as UIControl_Button);
@@ -190,7 +190,7 @@ public class MenuOption
 					// Centres the four stars in the space right of the icon. With width 400, icon
 					// 80 and starSize 20, the gap is (400-80-80)/2 = 120, so the first star sits
 					// at x 200.
-					float pixelX = (this.ctrl_Button.Width() - iconWidth - starSize * 4f) / 2f + starSize * (float)i + iconWidth;
+					float pixelX = (this.ctrl_Button.Width() - iconWidth - starSize * 4f) / 2f + starSize * i + iconWidth;
 					float pixelY = this.ctrl_Button.Height() - starSize - 3f;
 					this.ctrl_Stars[i].SetPos(pixelX, pixelY);
 				}
@@ -400,7 +400,7 @@ public class MenuOption
 		{
 			Rect rect = this.ctrl_Button.ComputeFinalDimensions();
 			// The entry is visible while any part of the button overlaps the screen vertically.
-			bool visible = rect.y + this.Height() > 0f && rect.y < (float)Screen.height;
+			bool visible = rect.y + this.Height() > 0f && rect.y < Screen.height;
 			this.SetVisible(visible);
 		}
 	}

@@ -175,7 +175,7 @@ public class SingScreen : CompetitionScreen
 
         UIControl bgCont =  UIControlFactory.Instance().CreateControl("Christmas_Background");
         UISystem.AddControl(bgCont);
-        bgCont.ScaleUnifomlyToPixels((int)UnityEngine.Screen.height, UIControl.Axis.VERTICAL);
+        bgCont.ScaleUnifomlyToPixels(UnityEngine.Screen.height, UIControl.Axis.VERTICAL);
         bgCont.SetPos(bgCont.GetPos().x, -UnityEngine.Screen.height/5);
 
 		fretboardControl = UIControlFactory.Instance().CreateControl("Image_FretBoard") as UIControl_TextureRegion;
@@ -385,7 +385,7 @@ public class SingScreen : CompetitionScreen
 				else
 				{
 					MissedButton(i, false);
-					TunePlayer.PlayNote((int)-1000, 1.0f, 0.0f);
+					TunePlayer.PlayNote(-1000, 1.0f, 0.0f);
 				}
 			}
 		}
@@ -420,9 +420,9 @@ public class SingScreen : CompetitionScreen
         // scaled by max.
         float mult = max / 255.0f;
 
-        float r = mult * (percent * (float)(lightCol[idx].r) + (1 - percent) * (float)(nextLightCol[idx].r));
-        float g = mult * (percent * (float)(lightCol[idx].g) + (1 - percent) * (float)(nextLightCol[idx].g));
-        float b = mult * (percent * (float)(lightCol[idx].b) + (1 - percent) * (float)(nextLightCol[idx].b));
+        float r = mult * (percent * lightCol[idx].r + (1 - percent) * nextLightCol[idx].r);
+        float g = mult * (percent * lightCol[idx].g + (1 - percent) * nextLightCol[idx].g);
+        float b = mult * (percent * lightCol[idx].b + (1 - percent) * nextLightCol[idx].b);
 
 
         Color result = new Color(r, g, b, 1.0f);
@@ -544,7 +544,7 @@ public class SingScreen : CompetitionScreen
 
         if (count > 0)
         {
-            float conv = inOneSong / (float)count;
+            float conv = inOneSong / count;
             int semitones = (int)(-12.0f * conv);            
             songNoteAdjust = semitones;
         }
@@ -624,7 +624,7 @@ public class SingScreen : CompetitionScreen
 
         if (count > 0)
         {
-            float conv = inOneSong / (float)count;
+            float conv = inOneSong / count;
             int semitones = (int)(-12.0f * conv);
 
             songNoteAdjust = semitones;

@@ -140,7 +140,7 @@ public class TunePlayer : MonoBehaviour
 			audioSource.Stop();
 		}
 		// Note indices below -100 play the miss clip instead of the hit clip.
-		if ((float)idx < -100f)
+		if (idx < -100)
 		{
 			audioSource.clip = this.missNoise;
 		}
