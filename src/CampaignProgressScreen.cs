@@ -96,9 +96,6 @@ public class CampaignProgressScreen : GameScreen
 		UpdateButtons();
 		//--------
 		
-		int level = PersistentData.GetInt("LevelsComplete");
-		int lastOfferShown = PersistentData.GetInt("Complete_Shown");
-		
 		// Ads stay on only for players who have bought nothing, and never on Amazon.
 		if(InAppPurchaseManager.Get().GetTotalNumberOfPurchasedItems()==0 && Middleware.GetAppStore()!=AppStore.Amazon)
 		{//you can watch ads because you havent bought anything

@@ -208,18 +208,11 @@ public class CompetitionScreen : GameScreen
 		if (timeSeconds <= 0)
 			return "--:--";
 		
-		int n0;
-		int n1;
-		int n2;
-		int n3;
-		
-		n0 = (int)(timeSeconds / 3600f);
-		n1 = ((int)timeSeconds % 3600) / 60;
-		n2 = ((int)timeSeconds % 60);
-		n3 = (((int)timeSeconds % 60) / 10);
+		int minutes = ((int)timeSeconds % 3600) / 60;
+		int seconds = ((int)timeSeconds % 60);
 		
 		// Only minutes and seconds are shown; hours are dropped, so 3725s reads "02:05".
-		return DoubleDigitStr(n1) + ":" + DoubleDigitStr(n2);
+		return DoubleDigitStr(minutes) + ":" + DoubleDigitStr(seconds);
 	}
 
 	virtual public bool CheckCoinPopups()
@@ -355,9 +348,7 @@ public class CompetitionScreen : GameScreen
 				string message = "Buy a Coin Doubler\nFor Only "+data.currency+" "+data.price;
 				message += "\nand receive double coins\nfor the rest of time!";
 
-				string str = "";
-				
-				retryPopup = new RetryPopup(message, str, -1, false, bJump, charIdx);
+				retryPopup = new RetryPopup(message, "", -1, false, bJump, charIdx);
 				// Storing the rating, not the threshold, skips every threshold already passed.
 				PlayerPrefs.SetInt("SoldLevel", rating);
 				sellShown = true;
@@ -381,10 +372,8 @@ public class CompetitionScreen : GameScreen
 			message += "\nWe need to do this to pay \nfor more Monster games.";
 			message += "\nMake a purchase instead to remove ads?\n";
 			
-			string str = "";
-			
 			// -1000 as score tells RetryPopup this is the advert notice, -1 the doubler offer.
-			retryPopup = new RetryPopup(message, str, -1000, false, bJump, charIdx);
+			retryPopup = new RetryPopup(message, "", -1000, false, bJump, charIdx);
 
 			Adverts.ShowFullscreen(null);
 
@@ -478,7 +467,6 @@ public class CompetitionScreen : GameScreen
 			int bonusCoins = 100;
 			if(Middleware.GetAppStore()==AppStore.Amazon)
 				bonusCoins = 30;
-			int level = payedLevel + 1;
 			string strrrr = " Highly Rated!";
 			strrrr += "\nTrainer Rating: "+target;					
 			AddCoinPopup(strrrr, bonusCoins);

@@ -554,11 +554,8 @@ public class game : MonoBehaviour
 
     public static void GoToStore(float time)
     {
-        int key = 0;
-
         if (time >= 0)
         {
-            key = 0;
             storeScreen.FadeIn(0.8f, -1);
         }
 
@@ -567,11 +564,8 @@ public class game : MonoBehaviour
 
     public static void GoToIAPScreen(float time, bool forceBuy = false)
     {
-        int key = 0;
-
         if (time >= 0)
         {
-            key = 0;
             iapScreen.FadeIn(0.8f, -1);
         }
 
@@ -584,11 +578,8 @@ public class game : MonoBehaviour
     /// </summary>
     public static void GoToZoo(float time, bool adds = true)
     {
-        int key = 0;
-
         if (time >= 0)
         {
-            key = 0;
             zooScreen.FadeIn(0.8f, -1);
         }
 
@@ -772,8 +763,7 @@ public class game : MonoBehaviour
 
         if (firstUpdate)
         {
-            DebugMenu.OnMenuOption _nextMonsterCallback = new DebugMenu.OnMenuOption(DebugMenuGetCoins);
-            DebugMenu.AddMenuOption(_nextMonsterCallback, "Game");
+            DebugMenu.AddMenuOption(new DebugMenu.OnMenuOption(DebugMenuGetCoins), "Game");
             DebugMenu.AddMenuOption(new DebugMenu.OnMenuOption(DebugMenuNextBell), "Game");
             DebugMenu.AddMenuOption(new DebugMenu.OnMenuOption(DebugMenuPrevBell), "Game");
             DebugMenu.AddMenuOption(new DebugMenu.OnMenuOption(DebugMenuEasyStars), "Game");
@@ -863,8 +853,7 @@ public class game : MonoBehaviour
         items.Add( new InAppPurchaseItemData("com.priralin.monsterjump.iap2", "Huge Coin Chest", coinDescription, "5.99", "USD", true));
 
         // This item takes false for the flag the coin packs pass true.
-        InAppPurchaseItemData item2 = new InAppPurchaseItemData(IAPScreen.coinDoublerItemId, "Coin Doubler", string.Empty, "0.99", "USD", false);
-        items.Add(item2);
+        items.Add(new InAppPurchaseItemData(IAPScreen.coinDoublerItemId, "Coin Doubler", string.Empty, "0.99", "USD", false));
 
         InAppPurchaseManager.Get().InitWithItems(items.ToArray());
     }

@@ -434,9 +434,7 @@ public class JumpScreen : CompetitionScreen
 
 	public int GetBaseCollectable()
 	{
-		int base_coll = COLLECTABLE_TYPE_COIN;
-
-		return base_coll;
+		return COLLECTABLE_TYPE_COIN;
 	}
 
     public bool special = true;

@@ -46,7 +46,6 @@ public class LoadingScreen : GameScreen
     private void SetProgressUI(float progress)
     {
         progress = Mathf.Clamp01(progress);
-        int percValue = (int)(progress * 100.0f);
 
         SetMessage("Loading ..");
     }

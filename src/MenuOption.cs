@@ -93,9 +93,7 @@ public class MenuOption
 		}
 		UISystem.AddControl(result[3]);
 		result[3].ScaleUnifomlyToPixels((int)starSize, UIControl0.Axis.Y);
-		float pixelX2 = starSize * 3f;
-		float pixelY2 = 0f;
-		result[3].SetPos(pixelX2, pixelY2);
+		result[3].SetPos(starSize * 3f, 0f);
 		return result;
 	}
 	public void CreateUI(float yPos, UIControl_Scroller scroller, float textYCutOff, bool fromS)

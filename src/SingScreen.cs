@@ -244,7 +244,6 @@ public class SingScreen : CompetitionScreen
         if (barFillControl != null)
         {
             Rect barFillDimsOrg = barBackgroundControl.GetDimensions();
-            float scale = 0.95f;
 
 
             // The fill is inset within the bar background, starting 5% in and spanning 90% of the
@@ -505,8 +504,6 @@ public class SingScreen : CompetitionScreen
                 buttons[0] = ((intButtons % 2) == 0) ? false : true;
                 intButtons /= 10;
 
-                int num2 = intButtons % 2;
-
                 this.buttons[idx] = new MovingButton(buttons, idx);
                 this.buttons[idx].Time = buttonTime + offset + currentHolder;
 
@@ -593,9 +590,6 @@ public class SingScreen : CompetitionScreen
 
             buttons[0] = ((intButtons % 2) == 0) ? false : true;
             intButtons /= 10;
-
-            int num2 = intButtons % 2;
-
 
 
             this.buttons[i] = new MovingButton(buttons, i);
@@ -776,9 +770,6 @@ public class SingScreen : CompetitionScreen
     public override bool CheckCoinPopups()
     {
         int idx = theGuy.CurrentPerson;
-
-        int level = UnityEngine.PlayerPrefs.GetInt("CharacterLevel_" + idx, 1);
-        int payed = UnityEngine.PlayerPrefs.GetInt("PayedLevel_" + idx, 1);
 
         if (CheckBaseCoinPopups ())
         {
@@ -1234,10 +1225,6 @@ public class SingScreen : CompetitionScreen
         {
             currentUseCompressor = maxCompressor;
         }
-        else
-        {
-            currentUseCompressor = currentUseCompressor;
-        }
 
         if (currentUseCompressor < minCompressor)
         {
@@ -1284,7 +1271,6 @@ public class SingScreen : CompetitionScreen
         }
 
         int idx = nextButton;
-        bool num = true;
 
         int iterations = 0;
         float time = buttons[nextButton].Time;
