@@ -34,8 +34,8 @@ public class CampaignProgressScreen : GameScreen
 		// One past the completed count; each wormhole entered lifts the cap by 10, e.g. 1 wormhole
 		// allows up to 20.
 		int available = PersistentData.GetInt("LevelsComplete")+1;
-		int stacksize = PersistentData.GetInt("WormholesEntered");
-		available = Mathf.Min(10*(stacksize+1), available);
+		int wormholes = PersistentData.GetInt("WormholesEntered");
+		available = Mathf.Min(10*(wormholes+1), available);
 		if(game.DEV_SETUP)
 		{
 			available = 1000;

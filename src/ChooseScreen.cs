@@ -37,55 +37,55 @@ public class ChooseScreen : GameScreen
 		jump_button = game.The.ui.FindControl<UIControl_Button>("opt_jump_button", true);
 
 		//-----text size---------
-		UIControl0 tb = UIControlFactory.Instance().CreateControl("Choose_Background");
-		UISystem.AddControl(tb);
-		Rect newDim = tb.GetDimensions();
+		UIControl0 background = UIControlFactory.Instance().CreateControl("Choose_Background");
+		UISystem.AddControl(background);
+		Rect newDim = background.GetDimensions();
 		float nHei = newDim.height;
-		float nWid = tb.GetDimensions().width;
+		float nWid = background.GetDimensions().width;
 		// Scales the background to the full screen height keeping its aspect ratio, then centres
 		// it horizontally.
 		float ratio = Screen.height / nHei;
 		nHei *= ratio; nWid *= ratio;
-		tb.SetDimensions(new Rect((Screen.width-nWid)/2, 0, nWid, nHei));
+		background.SetDimensions(new Rect((Screen.width-nWid)/2, 0, nWid, nHei));
 
 		// Font size scales linearly with screen width, 22 at 480 px to 49 at 1024 px.
-		int w = (int)(22 + ((float)Screen.width-480) / (1024-480) * 27);
+		int fontSize = (int)(22 + ((float)Screen.width-480) / (1024-480) * 27);
 		
-		UIControl_Text tc3 = UIControlFactory.Instance().CreateControl("Choose_TextLeft1") as UIControl_Text;
-		UISystem.AddControl(tc3);
-		tc3.SetPos(Screen.height*0.3f, Screen.height*0.35f);
-		tc3.SetFontSize(w);
+		UIControl_Text singText = UIControlFactory.Instance().CreateControl("Choose_TextLeft1") as UIControl_Text;
+		UISystem.AddControl(singText);
+		singText.SetPos(Screen.height*0.3f, Screen.height*0.35f);
+		singText.SetFontSize(fontSize);
 		// Best time and distance are kept per character; a missing key reads as 0, which
 		// FormatTime shows as "--:--".
 		float bestTime = PlayerPrefs.GetFloat("BestCharTime_"+selectedCharacter, 0);
 		string nText = "   Sing\n Best Time\n "+CompetitionScreen.FormatTime(bestTime);
-		tc3.SetText(nText);
+		singText.SetText(nText);
 
-		float fb = Screen.height * 0.07f;
-		starsLeft = RetryPopup.CreateStars(fb, selectedCharacter, bestTime, false);
+		float starSize = Screen.height * 0.07f;
+		starsLeft = RetryPopup.CreateStars(starSize, selectedCharacter, bestTime, false);
 
 		for (int i = 0; i < game.MAX_STARS; i++) 
 		{
 			// Three stars in a row one star width apart, starting 0.2 screen heights from the
 			// left.
-			starsLeft[i].SetPos(Screen.height*0.2f +  fb * (i + 0), Screen.height*0.5f);
+			starsLeft[i].SetPos(Screen.height*0.2f +  starSize * i, Screen.height*0.5f);
 			starsLeft[i].SetZOffset(0);
 		}
 
-		UIControl_Text tc4 = UIControlFactory.Instance().CreateControl("Choose_TextRight1") as UIControl_Text;
-		UISystem.AddControl(tc4);
-		tc4.SetPos(Screen.width - Screen.height*0.3f, Screen.height*0.35f);
-		tc4.SetFontSize(w);
+		UIControl_Text jumpText = UIControlFactory.Instance().CreateControl("Choose_TextRight1") as UIControl_Text;
+		UISystem.AddControl(jumpText);
+		jumpText.SetPos(Screen.width - Screen.height*0.3f, Screen.height*0.35f);
+		jumpText.SetFontSize(fontSize);
 		float farthestJump = PlayerPrefs.GetFloat("BestCharDist_"+selectedCharacter, 0);
 		int bestDist = (int)farthestJump;
 		nText = "   Jump\n Best Distance\n     "+bestDist;
-		tc4.SetText(nText);
-		starsRight = RetryPopup.CreateStars(fb, selectedCharacter, farthestJump, true);
+		jumpText.SetText(nText);
+		starsRight = RetryPopup.CreateStars(starSize, selectedCharacter, farthestJump, true);
 
 		for (int i = 0; i < game.MAX_STARS; i++) 
 		{
 			// Mirrors the left row: the three stars end 0.2 screen heights from the right edge.
-			starsRight[i].SetPos(Screen.width - Screen.height*0.2f -game.MAX_STARS*fb + fb * (i + 0), Screen.height*0.5f);
+			starsRight[i].SetPos(Screen.width - Screen.height*0.2f -game.MAX_STARS*starSize + starSize * i, Screen.height*0.5f);
 			starsRight[i].SetZOffset(0);
 		}
 	}

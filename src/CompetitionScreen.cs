@@ -285,7 +285,7 @@ public class CompetitionScreen : GameScreen
 		// Owning the doubler purchase doubles every coin reward and changes the message.
 		bool doubler = InAppPurchaseManager.Get().GetPurchasedQuantity(IAPScreen.coinDoublerItemId) > 0;
 
-		string str = "";
+		string coinsText = "";
 
 		if (doubler)
 		{
@@ -297,7 +297,7 @@ public class CompetitionScreen : GameScreen
 			message += "\n    Coins Gained";
 		}
 		
-		str += bonusCoins;
+		coinsText += bonusCoins;
 
 		if (retryPopup != null)
 		{
@@ -305,7 +305,7 @@ public class CompetitionScreen : GameScreen
 			retryPopup = null;
 		}
 
-		retryPopup = new RetryPopup(message, str, goScore, true, bJump, charIdx);
+		retryPopup = new RetryPopup(message, coinsText, goScore, true, bJump, charIdx);
 
 		// A player with no saved total starts from 150 coins.
 		int totalCoins = PlayerPrefs.GetInt("Total_Coins", 150);
@@ -415,10 +415,10 @@ public class CompetitionScreen : GameScreen
 			}
 			
 			int level = payedLevel + 1;
-			string str = charName + " LEVEL UP!";
-			str += "\n   Level: "+level;
+			string message = charName + " LEVEL UP!";
+			message += "\n   Level: "+level;
 
-			AddCoinPopup(str, coinBase);
+			AddCoinPopup(message, coinBase);
 
 			PlayerPrefs.SetInt("PayedLevel_"+charIdx, level);
 
@@ -431,9 +431,9 @@ public class CompetitionScreen : GameScreen
 		if (coins == 0 && rarity <= currentLevel)
 		{	
 			int bonus = 100;
-			string strr = charName + " Awarded";
-			strr += "\nThe Gold Star!";			
-			AddCoinPopup(strr, bonus);
+			string message = charName + " Awarded";
+			message += "\nThe Gold Star!";			
+			AddCoinPopup(message, bonus);
 
 			PlayerPrefs.SetInt("PayedGold_"+charIdx, 1);
 
@@ -449,9 +449,9 @@ public class CompetitionScreen : GameScreen
 
 			int bonus = 25;
 
-			string strrr = "Got any Monster to";
-			strrr += "\n   Level: "+currentLevel;			
-			AddCoinPopup(strrr, bonus);
+			string message = "Got any Monster to";
+			message += "\n   Level: "+currentLevel;			
+			AddCoinPopup(message, bonus);
 
 			PlayerPrefs.SetInt("AnyLevel", currentLevel);
 
@@ -467,9 +467,9 @@ public class CompetitionScreen : GameScreen
 			int bonusCoins = 100;
 			if(Middleware.GetAppStore()==AppStore.Amazon)
 				bonusCoins = 30;
-			string strrrr = " Highly Rated!";
-			strrrr += "\nTrainer Rating: "+target;					
-			AddCoinPopup(strrrr, bonusCoins);
+			string message = " Highly Rated!";
+			message += "\nTrainer Rating: "+target;					
+			AddCoinPopup(message, bonusCoins);
 			// The rating target doubles after each award: 10, 20, 40...
 			target *= 2;
 			PlayerPrefs.SetInt("Trainer_Rating_Target", target);

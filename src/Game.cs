@@ -156,14 +156,14 @@ public class game : MonoBehaviour
     public int GetZooRating()
     {
         int numMonsters = 0;
-        int school = 0;
+        int levelSum = 0;
 
         for (int i = 0; i < MAX_MONSTERS; ++i)
         {
             if (PlayerPrefs.HasKey("Character_Owned" + i))
             {
                 numMonsters++;
-                school += PlayerPrefs.GetInt("CharacterLevel_" + i, 1);
+                levelSum += PlayerPrefs.GetInt("CharacterLevel_" + i, 1);
             }
         }
 
@@ -176,7 +176,7 @@ public class game : MonoBehaviour
             PlayerPrefs.SetInt("Total_Characters", totalMonsters);
             Analytics.LogEvent("CharactersOwned_" + totalMonsters +  PlayerPrefs.GetString("ABUser"));
         }
-        return numMonsters * school;
+        return numMonsters * levelSum;
     }
 
     public LevelInfo[] levelInfos;

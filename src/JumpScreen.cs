@@ -184,16 +184,16 @@ public class JumpScreen : CompetitionScreen
 
         string totalText = string.Empty;
 
-        int uni = (int)goScore;
-        totalText += " Distance: " + uni;
+        int distance = (int)goScore;
+        totalText += " Distance: " + distance;
 
         // Pads short numbers with spaces so the text keeps a similar width as the distance grows.
-        if (uni < 100)
+        if (distance < 100)
         {
             totalText += " ";
         }
 
-        if (uni < 10)
+        if (distance < 10)
         {
             totalText += " ";
         }
@@ -486,7 +486,7 @@ public class JumpScreen : CompetitionScreen
             
             if (UnityEngine.Random.value < collectChance)
             {
-                int jmp = UnityEngine.Random.Range(0, PLATFORM_LEVELS);
+                int level = UnityEngine.Random.Range(0, PLATFORM_LEVELS);
                 int colIdx = GetBaseCollectable();
 
                 // Upgrades alternate: the character's special, then a random standard upgrade from
@@ -507,7 +507,7 @@ public class JumpScreen : CompetitionScreen
 
                 // Collectables float 0.105 above the chosen level's platform height and are nudged
                 // 0.03 to the right.
-                AddCollectable(new Vector2(platformsAddedTo + 0.03f, 0.1f + jmp * levelHeight + 0.105f), colIdx);
+                AddCollectable(new Vector2(platformsAddedTo + 0.03f, 0.1f + level * levelHeight + 0.105f), colIdx);
             }
 
             platformsAddedTo += PLATFORM_WIDTH;
@@ -873,7 +873,7 @@ public class JumpScreen : CompetitionScreen
 
     public void Dead()
     {
-        int joy = theGuy.CurrentPerson;
+        int person = theGuy.CurrentPerson;
 
         // A revive ends here, before anything about the run is saved.
         if (CheckLifeSave())
@@ -883,7 +883,7 @@ public class JumpScreen : CompetitionScreen
 
         bLastHighscore = false;
         
-        float bestScore = PlayerPrefs.GetFloat("BestCharDist_" + joy, 0f);
+        float bestScore = PlayerPrefs.GetFloat("BestCharDist_" + person, 0f);
         
         if (goScore > bestScore)
         {
@@ -897,10 +897,10 @@ public class JumpScreen : CompetitionScreen
         }
 
         int day = DateTime.Now.DayOfYear;
-        PlayerPrefs.SetInt("LastPlayedDay_" + joy, day);
+        PlayerPrefs.SetInt("LastPlayedDay_" + person, day);
 
-        int currentLevel = PlayerPrefs.GetInt("CharacterLevel_" + joy, 1);
-        int currentPlayerXP = PlayerPrefs.GetInt("CharacterXP_" + joy, 0);
+        int currentLevel = PlayerPrefs.GetInt("CharacterLevel_" + person, 1);
+        int currentPlayerXP = PlayerPrefs.GetInt("CharacterXP_" + person, 0);
         int finalPlayerXP = currentPlayerXP + xp;
 
         int xpTarget = game.CalcXPTargetFromLevel(currentLevel);
@@ -911,13 +911,13 @@ public class JumpScreen : CompetitionScreen
         {
             finalPlayerXP = xpTarget;
 
-            PlayerPrefs.SetInt("CharacterXP_" + joy, 0);
+            PlayerPrefs.SetInt("CharacterXP_" + person, 0);
             int newLevel = currentLevel + 1;
-            PlayerPrefs.SetInt("CharacterLevel_" + joy, newLevel);
+            PlayerPrefs.SetInt("CharacterLevel_" + person, newLevel);
         }
         else
         {
-            PlayerPrefs.SetInt("CharacterXP_" + joy, finalPlayerXP);
+            PlayerPrefs.SetInt("CharacterXP_" + person, finalPlayerXP);
         }
 
         string scoreText = "Distance : " + ((int)goScore);
@@ -1042,130 +1042,130 @@ public class JumpScreen : CompetitionScreen
 
     public string GetCollectableString(int type)
     {
-        string tx = "Powerup!";
+        string text = "Powerup!";
 
         if (type == COLLECTABLE_TYPE_SPECIAL)
         {
-            tx = charName + " Special:\n";
+            text = charName + " Special:\n";
 
             if (this.IsSpecialLives() == true)
             {
                 if (charIdx == 1)
                 {
-                    tx += " Love Life";
+                    text += " Love Life";
                 }
                 else if (charIdx == 5)
                 {
-                    tx += " 9 Lives";
+                    text += " 9 Lives";
                 }
                 else
                 {
-                    tx += " Staying Alive!";
+                    text += " Staying Alive!";
                 }
             }
             else if (this.IsSpecialXP() == true)
             {
-                tx += "x3 XP Multiplier!";
+                text += "x3 XP Multiplier!";
             }
             else if (this.IsSpecialMagnet() == true)
             {
-                tx += "Super Magnet!";
+                text += "Super Magnet!";
             }
             else if (this.IsSpecialJump() == true)
             {
-                tx += "Double Triple Jump!";
+                text += "Double Triple Jump!";
             }
             else if (this.IsSpecialBounce() == true)
             {
-                tx += "Bouncy!";
+                text += "Bouncy!";
             }
             else if (this.IsSpecialAwesome() == true)
             {
                 if (charIdx == 13)
                 {
-                    tx += "Hammer Time!";
+                    text += "Hammer Time!";
                 }
                 else
                 {
-                    tx += "Awesome-O!";
+                    text += "Awesome-O!";
                 }
             }
         }
         else if (type == COLLECTABLE_TYPE_HEART)
         {
-            tx = "Life Saver!";
+            text = "Life Saver!";
         }
         else if (type == COLLECTABLE_TYPE_TRIPPLE)
         {
-            tx = "Triple Jump!";
+            text = "Triple Jump!";
         }
         else if (type == COLLECTABLE_TYPE_MAGNET)
         {
-            tx = "Magnet!";
+            text = "Magnet!";
         }
         else if (type == COLLECTABLE_TYPE_MULT)
         {
-            tx = "XP Multiplier!";
+            text = "XP Multiplier!";
         }
         else if (type == COLLECTABLE_TYPE_SPRING)
         {
-            tx = "Spring!";
+            text = "Spring!";
         }
 
-        return tx;
+        return text;
     }
 
     public float GetCollectableTime(int type)
     {
         // Types with no branch keep -10000. The heart has no timer and lasts until it is used up
         // in CheckLifeSave.
-        float tim = -10000f;
+        float time = -10000f;
 
         if (type == COLLECTABLE_TYPE_SPECIAL)
         {
             if (this.IsSpecialLives() == true)
             {
-                tim = 9f;
+                time = 9f;
             }
             else if (this.IsSpecialXP() == true)
             {
-                tim = 20f;
+                time = 20f;
             }
             else if (this.IsSpecialMagnet() == true)
             {
-                tim = 60f;
+                time = 60f;
             }
             else if (this.IsSpecialJump() == true)
             {
-                tim = 25f;
+                time = 25f;
             }
             else if (this.IsSpecialBounce() == true)
             {
-                tim = 25f;
+                time = 25f;
             }
             else if (this.IsSpecialAwesome() == true)
             {
-                tim = 20f;
+                time = 20f;
             }
         }
         else if (type == COLLECTABLE_TYPE_TRIPPLE)
         {
-            tim = 30f;
+            time = 30f;
         }
         else if (type == COLLECTABLE_TYPE_MAGNET)
         {
-            tim = 30f;
+            time = 30f;
         }
         else if (type == COLLECTABLE_TYPE_MULT)
         {
-            tim = 30f;
+            time = 30f;
         }
         else if (type == COLLECTABLE_TYPE_SPRING)
         {
-            tim = 25f;
+            time = 25f;
         }
 
-        return tim;
+        return time;
     }
 
     public void UpdateUpgradeText(float dt)

@@ -319,17 +319,17 @@ public class ListScreen : GameScreen
         topBox = UISystem.CreateAndAddControl("Store_Topbox");
         topBox.SetDimensions(new Rect(0, 0, Screen.width, 194f  * scale));
         topBox.SetColour(tintTop);
-		UIControl0 g2;
+		UIControl0 logo;
 		if (isZoo)
 		{
-			g2 = UISystem.CreateAndAddControl("Zoo_Logo");
+			logo = UISystem.CreateAndAddControl("Zoo_Logo");
 		}
 		else 
 		{
-			g2 = UISystem.CreateAndAddControl("Store_Logo");
+			logo = UISystem.CreateAndAddControl("Store_Logo");
 		}
-		g2.ScaleUnifomlyToPixels((int)(topBox.Height()*1.7f), UIControl0.Axis.Y);
-		g2.Align(Alignment2D.Top | Alignment2D.HCentre);
+		logo.ScaleUnifomlyToPixels((int)(topBox.Height()*1.7f), UIControl0.Axis.Y);
+		logo.Align(Alignment2D.Top | Alignment2D.HCentre);
 		
 		// ad more games button
 		if (isZoo)
@@ -390,14 +390,14 @@ public class ListScreen : GameScreen
         // top text 1
 		if (selectedCharacter >= 0)
 		{
-			int catCost = 0;
+			int charCost = 0;
 			string charIconName = string.Empty;
 			string charDescription = string.Empty;
 			int charRarity = 0;
 			for (int i = 0; i < menuOptions.Length; i++) {
 				if (menuOptions[i].characterIndex == selectedCharacter) {
 					charIconName = menuOptions[i].iconPath;
-					catCost = menuOptions[i].cost;
+					charCost = menuOptions[i].cost;
 					charDescription = game.AddLineBreaks(menuOptions[i].description);
 					charRarity = menuOptions[i].rarity;
 				}
@@ -433,17 +433,17 @@ public class ListScreen : GameScreen
 			
 			
 			// buy button
-			UIControl0 bf = null;
+			UIControl0 actionButton = null;
 			bool showAds = false;
 			if (isZoo) {
 				// A gold star is earned once the character's level reaches its rarity.
 				if (currLevel >= charRarity)
 				{
-					bf = UISystem.CreateAndAddControl("Store_Button_Go");
+					actionButton = UISystem.CreateAndAddControl("Store_Button_Go");
 				}
 				else
 				{
-					bf = UISystem.CreateAndAddControl("Store_Button_Play");
+					actionButton = UISystem.CreateAndAddControl("Store_Button_Play");
 				}
 				float bestDist = PlayerPrefs.GetFloat("BestCharDist_" + selectedCharacter, 0f);
 				int bestDistance = (int)bestDist;
@@ -459,23 +459,23 @@ public class ListScreen : GameScreen
 				int currMoney = PlayerPrefs.GetInt("Total_Coins", 150);
 				// Buy is offered only if the coins cover the cost. Otherwise the offer is to get
 				// more coins, or to save up on Samsung.
-				if (currMoney >= catCost)
+				if (currMoney >= charCost)
 				{
-		        	bf = UISystem.CreateAndAddControl("Store_Button_Buy");
+		        	actionButton = UISystem.CreateAndAddControl("Store_Button_Buy");
 				}
 				else if (Middleware.GetAppStore() != AppStore.SAMSUNG)
 				{
-		        	bf = UISystem.CreateAndAddControl("Store_Button_GetMore");
+		        	actionButton = UISystem.CreateAndAddControl("Store_Button_GetMore");
 				}
 				else
 				{
-		        	bf = UISystem.CreateAndAddControl("Store_Button_SaveUp");
+		        	actionButton = UISystem.CreateAndAddControl("Store_Button_SaveUp");
 				}
 				txt2.SetText("Rarity:" + charRarity);
 			}
-			bf.ScaleUnifomlyToPixelsMinMax((int)(Screen.width * 0.22f), UIControl0.Axis.X, 0.0f, upperScaleBounds);
-			xPos = Screen.width * 0.98f - bf.Width();
-        	bf.SetPos(xPos, Screen.height * 0.98f - bf.Height());
+			actionButton.ScaleUnifomlyToPixelsMinMax((int)(Screen.width * 0.22f), UIControl0.Axis.X, 0.0f, upperScaleBounds);
+			xPos = Screen.width * 0.98f - actionButton.Width();
+        	actionButton.SetPos(xPos, Screen.height * 0.98f - actionButton.Height());
 
 
 			// is ads out?
@@ -507,19 +507,19 @@ public class ListScreen : GameScreen
 	        rightBG.AddChild(pic);
 		}
 		
-		UIControl0 bs = null;
+		UIControl0 switchButton = null;
 		
 		if (isZoo)
 		{
-	        bs = UISystem.CreateAndAddControl("Store_Button_Shop");// add on top
+	        switchButton = UISystem.CreateAndAddControl("Store_Button_Shop");// add on top
 		}
 		else
 		{
-			bs = UISystem.CreateAndAddControl("Store_Button_Zoo");
+			switchButton = UISystem.CreateAndAddControl("Store_Button_Zoo");
 		}
-		bs.ScaleUnifomlyToPixelsMinMax((int)(topBox.Height()*0.9f), UIControl0.Axis.Y, 0.0f, upperScaleBounds);
-		xPos = (Screen.width ) - bs.Width();
-        bs.SetPos(xPos, (topBox.Height() - bs.Height()) / 2f);
+		switchButton.ScaleUnifomlyToPixelsMinMax((int)(topBox.Height()*0.9f), UIControl0.Axis.Y, 0.0f, upperScaleBounds);
+		xPos = (Screen.width ) - switchButton.Width();
+        switchButton.SetPos(xPos, (topBox.Height() - switchButton.Height()) / 2f);
 
 	
 
@@ -560,8 +560,8 @@ public class ListScreen : GameScreen
 		
 		if (menuOptions.Length > 0 && selectedCharacter < 0)
 		{
-			UIControl0 b = UISystem.CreateAndAddControl("Store_Hint_Select");
-			b.SetDimensions(new Rect(Screen.width / 4 * 2, topBox.GetDimensions().height, Screen.width / 4 * 2, Screen.height - topBox.GetDimensions().height));
+			UIControl0 hint = UISystem.CreateAndAddControl("Store_Hint_Select");
+			hint.SetDimensions(new Rect(Screen.width / 4 * 2, topBox.GetDimensions().height, Screen.width / 4 * 2, Screen.height - topBox.GetDimensions().height));
 		}
 		
 		AddSpecificOverlays();

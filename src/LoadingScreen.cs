@@ -75,17 +75,17 @@ public class LoadingScreen : GameScreen
     {
         // Cancelling first keeps repeated launches from piling up duplicate reminders.
         LocalNotifications.CancelAll();
-        DateTime tempTime;
-        int temp = 7;
+        DateTime reminderTime;
+        int days = 7;
 
         for (int i = 0; i < 7; i++)
         {            
             // Each reminder is one hour before a day count that doubles: 7, 14, 28 ... up to 448
             // days.
-            tempTime = DateTime.Now.AddDays(temp);
-            tempTime = tempTime.AddHours(-1);
-            temp *= 2;
-            LocalNotifications.Schedule(tempTime, "Come and visit Monster Jump, your monsters are getting lonely!", "Monster Jump", "");
+            reminderTime = DateTime.Now.AddDays(days);
+            reminderTime = reminderTime.AddHours(-1);
+            days *= 2;
+            LocalNotifications.Schedule(reminderTime, "Come and visit Monster Jump, your monsters are getting lonely!", "Monster Jump", "");
         }
     }
 

@@ -96,9 +96,9 @@ public class MenuOption
 		result[3].SetPos(starSize * 3f, 0f);
 		return result;
 	}
-	public void CreateUI(float yPos, UIControl_Scroller scroller, float textYCutOff, bool fromS)
+	public void CreateUI(float yPos, UIControl_Scroller scroller, float textYCutOff, bool fromShop)
 	{
-		this.fromShop = fromS;
+		this.fromShop = fromShop;
 		float uiScale = StoreUtil.ComputeUIScale();
 		float maxScale = 1.25f;
 		Mathf.Clamp(uiScale, 0.5f, maxScale);
@@ -208,20 +208,20 @@ public class MenuOption
 		// Applies the first button texture, since lockedStateOpt starts at -1.
 		this.SetPadlockIcon(this.IsLocked());
 	}
-	private void SetPadlockIcon(bool b)
+	private void SetPadlockIcon(bool locked)
 	{
 		if (this.ctrl_Button != null)
 		{
 			// The button is removed and re-added around the texture change. The state check keeps
 			// this from running on every frame.
-			if (b && this.lockedStateOpt != 1)
+			if (locked && this.lockedStateOpt != 1)
 			{
 				UISystem.RemoveControl(this.ctrl_Button);
 				this.ctrl_Button.SetTextureName("Graphics/Store/st_button");
 				UISystem.AddControl(this.ctrl_Button);
 				this.lockedStateOpt = 1;
 			}
-			if (!b && this.lockedStateOpt != 0)
+			if (!locked && this.lockedStateOpt != 0)
 			{
 				UISystem.RemoveControl(this.ctrl_Button);
 				if (this.fromShop)
@@ -246,23 +246,23 @@ public class MenuOption
 		}
 		// The overlay is found by name as a child of the button. Creating it only when absent
 		// keeps a single overlay per button.
-		UIControl0 uIControl = this.ctrl_Button.FindControl("Store_Button_Highlight");
-		if (doHighlight && uIControl == null)
+		UIControl0 highlight = this.ctrl_Button.FindControl("Store_Button_Highlight");
+		if (doHighlight && highlight == null)
 		{
-			UIControl_TextureRegion uIControl_TextureRegion = UIControlFactory.Instance().CreateControl("Store_Button_Highlight") as UIControl_TextureRegion;
-			UISystem.AddControl(uIControl_TextureRegion);
-			uIControl_TextureRegion.SetHeight(this.ctrl_Button.Height());
-			uIControl_TextureRegion.SetWidth(this.ctrl_Button.Width());
-			this.ctrl_Button.AddChild(uIControl_TextureRegion);
-			uIControl_TextureRegion.SetPos(0f, 0f);
+			UIControl_TextureRegion newHighlight = UIControlFactory.Instance().CreateControl("Store_Button_Highlight") as UIControl_TextureRegion;
+			UISystem.AddControl(newHighlight);
+			newHighlight.SetHeight(this.ctrl_Button.Height());
+			newHighlight.SetWidth(this.ctrl_Button.Width());
+			this.ctrl_Button.AddChild(newHighlight);
+			newHighlight.SetPos(0f, 0f);
 		}
-		else if (!doHighlight && uIControl != null)
+		else if (!doHighlight && highlight != null)
 		{
-			if (uIControl.GetParent() != null)
+			if (highlight.GetParent() != null)
 			{
-				uIControl.GetParent().RemoveChild(uIControl);
+				highlight.GetParent().RemoveChild(highlight);
 			}
-			UISystem.RemoveControl(uIControl);
+			UISystem.RemoveControl(highlight);
 		}
 	}
 	public float Height()
@@ -326,11 +326,11 @@ public class MenuOption
 	public void Update()
 	{
 		this.UpdateVisible();
-		bool flag = this.IsLocked();
-		this.SetPadlockIcon(flag);
+		bool locked = this.IsLocked();
+		this.SetPadlockIcon(locked);
 		// Entries without unlocking IAPs, or unlocked ones, show a status tag. The text
 		// comparisons stop the tag and colour from being reset every frame.
-		if (this.unlockingIaps == null || this.unlockingIaps.Length == 0 || !flag)
+		if (this.unlockingIaps == null || this.unlockingIaps.Length == 0 || !locked)
 		{
 			if (this.highlighted)
 			{
@@ -363,7 +363,7 @@ public class MenuOption
 			return;
 		}
 		// An empty tag means no price has arrived yet.
-		if ((this.ctrl_Price.GetText() == null || this.ctrl_Price.GetText().Length == 0) && flag)
+		if ((this.ctrl_Price.GetText() == null || this.ctrl_Price.GetText().Length == 0) && locked)
 		{
 			this.ctrl_Price.SetText("Connecting...");
 			return;
@@ -378,7 +378,7 @@ public class MenuOption
 		{
 			this.UpdatePriceTag();
 		}
-		if (flag && this.ctrl_Button != null && this.ctrl_Button.Clicked())
+		if (locked && this.ctrl_Button != null && this.ctrl_Button.Clicked())
 		{
 			// A purchase is requested only after UpdatePriceTag has matched a store item.
 			if (this.readyToPurchase)

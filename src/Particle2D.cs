@@ -25,18 +25,18 @@ public class Particle2D
 		Layer = -1;
 	}
 
-	public Particle2D(ParticleManager2D man, Vector2 startPos, Vector2 endPos, float time, string imN, float startS, float endS)
+	public Particle2D(ParticleManager2D manager, Vector2 startPos, Vector2 endPos, float time, string imageName, float startSize, float endSize)
 	{
-		manager = man;
+		this.manager = manager;
 		startPosition = startPos;
 		endPosition = endPos;
 		totalTime = time;
 		Layer = -1;
 		// The timer counts down, so timer/totalTime goes from 1 at spawn to 0 at expiry.
 		timer = totalTime;
-		imageName = imN;
-		startSize = startS;
-		endSize = endS;
+		this.imageName = imageName;
+		this.startSize = startSize;
+		this.endSize = endSize;
 
 		tint = Color.white;
 

@@ -14,22 +14,22 @@ public class ParticleManager2D
 		numLayers = layers;
 	}
 
-	public void RemoveParticle(Particle2D but)
+	public void RemoveParticle(Particle2D particle)
 	{
 		// Layer -1 marks a particle that is in no list, so removing it twice does nothing.
-		int layer = but.Layer;
+		int layer = particle.Layer;
 
 		if(layer < 0)
 		{
 			return;
 		}
 
-		but.Layer = -1;
+		particle.Layer = -1;
 
-		if(particleList[layer] == but)
+		if(particleList[layer] == particle)
 		{
-			particleList[layer] = but.Next;
-			but.Next = null;
+			particleList[layer] = particle.Next;
+			particle.Next = null;
 		}
 		else
 		{
@@ -37,10 +37,10 @@ public class ParticleManager2D
 
 			while(curr.Next != null)
 			{
-				if(curr.Next == but)
+				if(curr.Next == particle)
 				{
-					curr.Next = but.Next;
-					but.Next = null;
+					curr.Next = particle.Next;
+					particle.Next = null;
 					break;
 				}
 
@@ -57,40 +57,40 @@ public class ParticleManager2D
 
     public void RemoveAllParticles(int layer)
     {
-        Particle2D currBut = particleList[layer];
-        Particle2D nextBut;
+        Particle2D currParticle = particleList[layer];
+        Particle2D nextParticle;
 
-        while (currBut != null)
+        while (currParticle != null)
         {
             // Next is read before removal, because removal clears it. Expiring the particle takes
             // its image out of the UI system and then removes it from the layer.
-            nextBut = currBut.Next;
+            nextParticle = currParticle.Next;
 
-            currBut.Timer = -1f;
-            currBut.Update(0f);
+            currParticle.Timer = -1f;
+            currParticle.Update(0f);
 
-            currBut = nextBut;
+            currParticle = nextParticle;
         }
     }
 
-	public void AddParticle(Particle2D but, int layer)
+	public void AddParticle(Particle2D particle, int layer)
 	{		
 		// New particles go to the end, so each layer updates in the order particles were added.
 		if(particleList[layer] == null)
 		{
-			particleList[layer] = but;
+			particleList[layer] = particle;
 		}
 		else
 		{		
-			Particle2D currBut = particleList[layer];
-			while(currBut.Next != null)
+			Particle2D currParticle = particleList[layer];
+			while(currParticle.Next != null)
 			{
-				currBut = currBut.Next;
+				currParticle = currParticle.Next;
 			}
-			currBut.Next = but;
+			currParticle.Next = particle;
 		}
 		
-		but.Layer = layer;
+		particle.Layer = layer;
 	}
 	
     public void UpdateAllParticles(float elapsed)
@@ -101,17 +101,17 @@ public class ParticleManager2D
 
 	public void UpdateParticles(int layer, float elapsed)
 	{	
-		Particle2D currBut = particleList[layer];
-		Particle2D nextBut;
+		Particle2D currParticle = particleList[layer];
+		Particle2D nextParticle;
 		
-		while(currBut != null)
+		while(currParticle != null)
 		{
 			// Next is saved first, since Update may unlink the current particle when it expires.
-			nextBut = currBut.Next;
+			nextParticle = currParticle.Next;
 			
-			currBut.Update(elapsed);
+			currParticle.Update(elapsed);
 			
-			currBut = nextBut;
+			currParticle = nextParticle;
 		}   
 	}
 }

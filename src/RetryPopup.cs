@@ -30,21 +30,21 @@ public class RetryPopup
     public bool jump;
     public int guy;
 
-    public RetryPopup(string mes,string sc, float tim, bool coin, bool jum, int g)
+    public RetryPopup(string message, string score, float time, bool coinPop, bool jump, int guy)
     {
-        jump = jum;
-        coinPop = coin;
-        score = sc;
-        message = mes;
+        this.jump = jump;
+        this.coinPop = coinPop;
+        this.score = score;
+        this.message = message;
         pressTimer = 1.0f;
         // A time below -100 gets a longer three-second wait before buttons appear and moves the
         // message down.
-        if (tim < -100) {
+        if (time < -100) {
 			pressTimer = 3.0f;
 		}
         rockTimer = 4.0f;
-        goTime = tim;
-        guy = g;
+        goTime = time;
+        this.guy = guy;
 
         AddControls();
     }

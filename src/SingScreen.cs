@@ -436,14 +436,14 @@ public class SingScreen : CompetitionScreen
     public void LoadAllButtons(string fileName, int num, float offset)
     {
         int count = 0;
-        float inOneSong = 0;
+        float pitchSum = 0;
         totalTime = 0;
         numButtons = 0;
 
         for (int i = 0; i < num; i++)
         {
-            string nam = fileName + i;
-            StreamReader stream = TextAssetStreamReader.Create(nam);
+            string name = fileName + i;
+            StreamReader stream = TextAssetStreamReader.Create(name);
 
             // Each value is preceded by a label line that is read and discarded. The same two-line
             // pattern repeats for each field.
@@ -467,8 +467,8 @@ public class SingScreen : CompetitionScreen
         float currentHolder = 0.0f;
         for (int j = 0; j < num; j++)
         {
-            string nam = fileName + j;
-            StreamReader stream = TextAssetStreamReader.Create(nam);
+            string name = fileName + j;
+            StreamReader stream = TextAssetStreamReader.Create(name);
 
             string text = stream.ReadLine();
             text = stream.ReadLine();
@@ -488,24 +488,24 @@ public class SingScreen : CompetitionScreen
                 text = stream.ReadLine();
                 int intButtons = System.Convert.ToInt32(text);
 
-                bool[] buttons = new bool[4];
+                bool[] lanes = new bool[4];
 
                 // The lanes are packed as decimal digits, lane 3 in the units digit. Each digit is
                 // tested for oddness, so 1010 means lanes 0 and 2.
-                buttons[3] = ((intButtons % 2) == 0) ? false : true;
+                lanes[3] = ((intButtons % 2) == 0) ? false : true;
                 intButtons /= 10;
 
-                buttons[2] = ((intButtons % 2) == 0) ? false : true;
+                lanes[2] = ((intButtons % 2) == 0) ? false : true;
                 intButtons /= 10;
 
-                buttons[1] = ((intButtons % 2) == 0) ? false : true;
+                lanes[1] = ((intButtons % 2) == 0) ? false : true;
                 intButtons /= 10;
 
-                buttons[0] = ((intButtons % 2) == 0) ? false : true;
+                lanes[0] = ((intButtons % 2) == 0) ? false : true;
                 intButtons /= 10;
 
-                this.buttons[idx] = new MovingButton(buttons, idx);
-                this.buttons[idx].Time = buttonTime + offset + currentHolder;
+                buttons[idx] = new MovingButton(lanes, idx);
+                buttons[idx].Time = buttonTime + offset + currentHolder;
 
                 int noteOn = 0;
 
@@ -514,12 +514,12 @@ public class SingScreen : CompetitionScreen
                 text = stream.ReadLine();
                 for (int k = 0; k < 4; k++)
                 {
-                    if (buttons[k])
+                    if (lanes[k])
                     {
                         text = stream.ReadLine();
 
                         int note = System.Convert.ToInt32(text);
-                        this.buttons[idx].Notes[noteOn++] = note;
+                        buttons[idx].Notes[noteOn++] = note;
 
                         // Only values under 100 feed the average pitch. The song is shifted by
                         // minus twelve semitones times the mean converted pitch, truncated toward
@@ -527,7 +527,7 @@ public class SingScreen : CompetitionScreen
                         if (note < 100)
                         {
                             count++;
-                            inOneSong += game.ConvertNoteToPitch(note);
+                            pitchSum += game.ConvertNoteToPitch(note);
                         }
                     }
                 }
@@ -541,8 +541,8 @@ public class SingScreen : CompetitionScreen
 
         if (count > 0)
         {
-            float conv = inOneSong / count;
-            int semitones = (int)(-12.0f * conv);            
+            float meanPitch = pitchSum / count;
+            int semitones = (int)(-12.0f * meanPitch);            
             songNoteAdjust = semitones;
         }
         else
@@ -554,7 +554,7 @@ public class SingScreen : CompetitionScreen
     public void LoadButtons(string fileName, float offset)
     {
         int count = 0;
-        float inOneSong = 0;
+        float pitchSum = 0;
         StreamReader stream = TextAssetStreamReader.Create(fileName);
 
         string text = stream.ReadLine();
@@ -577,40 +577,40 @@ public class SingScreen : CompetitionScreen
             text = stream.ReadLine();
             int intButtons = System.Convert.ToInt32(text);
 
-            bool[] buttons = new bool[4];
+            bool[] lanes = new bool[4];
 
-            buttons[3] = ((intButtons % 2) == 0) ? false : true;
+            lanes[3] = ((intButtons % 2) == 0) ? false : true;
             intButtons /= 10;
 
-            buttons[2] = ((intButtons % 2) == 0) ? false : true;
+            lanes[2] = ((intButtons % 2) == 0) ? false : true;
             intButtons /= 10;
 
-            buttons[1] = ((intButtons % 2) == 0) ? false : true;
+            lanes[1] = ((intButtons % 2) == 0) ? false : true;
             intButtons /= 10;
 
-            buttons[0] = ((intButtons % 2) == 0) ? false : true;
+            lanes[0] = ((intButtons % 2) == 0) ? false : true;
             intButtons /= 10;
 
 
-            this.buttons[i] = new MovingButton(buttons, i);
-            this.buttons[i].Time = buttonTime + offset;
+            buttons[i] = new MovingButton(lanes, i);
+            buttons[i].Time = buttonTime + offset;
 
             int noteOn = 0;
 
             text = stream.ReadLine();
             for (int j = 0; j < 4; j++)
             {
-                if (buttons[j])
+                if (lanes[j])
                 {
                     text = stream.ReadLine();
 
                     int note = System.Convert.ToInt32(text);
-                    this.buttons[i].Notes[noteOn++] = note;
+                    buttons[i].Notes[noteOn++] = note;
 
                     if (note < 100)
                     {
                         count++;
-                        inOneSong += game.ConvertNoteToPitch(note);
+                        pitchSum += game.ConvertNoteToPitch(note);
                     }
                 }
             }
@@ -618,8 +618,8 @@ public class SingScreen : CompetitionScreen
 
         if (count > 0)
         {
-            float conv = inOneSong / count;
-            int semitones = (int)(-12.0f * conv);
+            float meanPitch = pitchSum / count;
+            int semitones = (int)(-12.0f * meanPitch);
 
             songNoteAdjust = semitones;
         }
@@ -831,24 +831,24 @@ public class SingScreen : CompetitionScreen
         UnityEngine.PlayerPrefs.SetInt("LastPlayedDay_" + idx, day);
 
         int level = UnityEngine.PlayerPrefs.GetInt("CharacterLevel_" + idx, 1);
-        int sXP = UnityEngine.PlayerPrefs.GetInt("CharacterXP_" + idx, 0);
-        int eXP = sXP + xp;
+        int currentXP = UnityEngine.PlayerPrefs.GetInt("CharacterXP_" + idx, 0);
+        int finalXP = currentXP + xp;
 
-        int czz = game.CalcXPTargetFromLevel(level);
+        int xpTarget = game.CalcXPTargetFromLevel(level);
 
         // Reaching the level target promotes one level and resets stored XP to zero. The surplus
         // is not carried over, and the popup shows the progress capped at the target.
-        if (eXP >= czz)
+        if (finalXP >= xpTarget)
         {
-            eXP = czz;
+            finalXP = xpTarget;
             UnityEngine.PlayerPrefs.SetInt("CharacterXP_" + idx, 0);
-            int newL = level + 1;
+            int newLevel = level + 1;
 
-            UnityEngine.PlayerPrefs.SetInt("CharacterLevel_" + idx, newL);
+            UnityEngine.PlayerPrefs.SetInt("CharacterLevel_" + idx, newLevel);
         }
         else
         {
-            UnityEngine.PlayerPrefs.SetInt("CharacterXP_" + idx, eXP);
+            UnityEngine.PlayerPrefs.SetInt("CharacterXP_" + idx, finalXP);
         }
 
         string timeString = FormatTime(goScore);
@@ -865,7 +865,7 @@ public class SingScreen : CompetitionScreen
         }
 
         heading += "\n Experience Gained: " + xp;
-        heading += "\n Level Progress: " + eXP + "/" + czz;
+        heading += "\n Level Progress: " + finalXP + "/" + xpTarget;
 
         retryPopup = new RetryPopup(heading, timeString, goScore, false, false, charIdx);
         theGuy.Going = false;
@@ -957,12 +957,12 @@ public class SingScreen : CompetitionScreen
             }
         }
 
-        int nnn = buttons[but].Notes[idx];
+        int note = buttons[but].Notes[idx];
 
         float pan = 2;
         float volume = 1.0f;
 
-        TunePlayer.PlayNote(nnn, volume, pan + songNoteAdjust);
+        TunePlayer.PlayNote(note, volume, pan + songNoteAdjust);
 
         float dist = 0;
         int iterations = 0;

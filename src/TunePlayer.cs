@@ -59,11 +59,11 @@ public class TunePlayer : MonoBehaviour
 	{
 		if (TunePlayer.instance == null)
 		{
-			GameObject gameObject = new GameObject("TunePlayer");
-			TunePlayer.instance = gameObject.AddComponent<TunePlayer>();
+			GameObject playerObject = new GameObject("TunePlayer");
+			TunePlayer.instance = playerObject.AddComponent<TunePlayer>();
 			for (int i = 0; i < NUM_SOURCES; i++)
 			{
-				TunePlayer.instance.audioSource[i] = gameObject.AddComponent<AudioSource>();
+				TunePlayer.instance.audioSource[i] = playerObject.AddComponent<AudioSource>();
 			}
 		}
 		if (TunePlayer.instance == null || TunePlayer.instance.audioSource == null)
@@ -113,16 +113,16 @@ public class TunePlayer : MonoBehaviour
 			}
 			this.bNeedsLoad = false;
 		}
-		float num = game.ConvertNoteToPitch(idx);
-		// pitchOffset is in semitones, at 1/12 octave each. The pitch is 2^num, so num 1 doubles
-		// the playback rate and -1 halves it.
-		num += pitchOffset * 0.0833333358f;
+		float pitch = game.ConvertNoteToPitch(idx);
+		// pitchOffset is in semitones, at 1/12 octave each. The playback rate is 2^pitch, so a pitch
+		// of 1 doubles it and -1 halves it.
+		pitch += pitchOffset * (1f / 12f);
 		if (this.audioSource[0] == null)
 		{
 			Debug.LogError("Audio source does not exist");
 			return false;
 		}
-		AudioSource audioSource = this.audioSource[0];
+		AudioSource source = this.audioSource[0];
 		// With playOver set, the last idle source is used. If none is idle, source 0 is stopped
 		// and reused.
 		if (this.playOver)
@@ -131,27 +131,27 @@ public class TunePlayer : MonoBehaviour
 			{
 				if (!this.audioSource[i].isPlaying)
 				{
-					audioSource = this.audioSource[i];
+					source = this.audioSource[i];
 				}
 			}
 		}
-		if (audioSource.isPlaying)
+		if (source.isPlaying)
 		{
-			audioSource.Stop();
+			source.Stop();
 		}
 		// Note indices below -100 play the miss clip instead of the hit clip.
 		if (idx < -100)
 		{
-			audioSource.clip = this.missNoise;
+			source.clip = this.missNoise;
 		}
 		else
 		{
-			audioSource.clip = this.hitNoise;
+			source.clip = this.hitNoise;
 		}
-		audioSource.loop = false;
-		audioSource.pitch = 1f * Mathf.Pow(2f, num);
-		audioSource.volume = vol;
-		audioSource.Play();
+		source.loop = false;
+		source.pitch = 1f * Mathf.Pow(2f, pitch);
+		source.volume = vol;
+		source.Play();
 		return true;
 	}
 	public static void PlayNote(int idx, float vol, float pitchOffset)

@@ -14,8 +14,8 @@ public class ZooScreen : ListScreen
 	{
 		if (this.menuOptions.Length == 0)
 		{
-			UIControl0 uIControl = UISystem.CreateAndAddControl("Store_Hint_No_Owned");
-			uIControl.SetDimensions(new Rect(Screen.width / 4 * 2, this.topBox.GetDimensions().height, Screen.width / 4 * 2, Screen.height - this.topBox.GetDimensions().height));
+			UIControl0 hint = UISystem.CreateAndAddControl("Store_Hint_No_Owned");
+			hint.SetDimensions(new Rect(Screen.width / 4 * 2, this.topBox.GetDimensions().height, Screen.width / 4 * 2, Screen.height - this.topBox.GetDimensions().height));
 		}
 	}
 }
