@@ -13,7 +13,7 @@ public class Messenger
 
 public class game : MonoBehaviour
 {
-    public const int NUM__PARTICLE_LAYERS = 2;
+    public const int NUM_PARTICLE_LAYERS = 2;
     public const int MAX_STARS = 3;
     private static ParticleManager2D particleManager;
 
@@ -218,7 +218,7 @@ public class game : MonoBehaviour
             levelInfos = JsonMapper.ToObject<LevelInfo[]>(s);
         }      
 
-        particleManager = new ParticleManager2D(NUM__PARTICLE_LAYERS);               
+        particleManager = new ParticleManager2D(NUM_PARTICLE_LAYERS);               
 
         mainScreen = new SingScreen();
         mainScreen.Init();

@@ -98,14 +98,14 @@ public class Particle2D
 
 	public void UpdateControl()
 	{
-		float timePred = (timer/totalTime);
-		float timeDif = 1.0f - timePred;
+		float timePerc = (timer/totalTime);
+		float timeDif = 1.0f - timePerc;
 
-		// timePred is the weight on the start: at half life, pos is the midpoint.
-		Vector2 pos = (startPosition * (timePred)) + (endPosition * (timeDif));
+		// timePerc is the weight on the start: at half life, pos is the midpoint.
+		Vector2 pos = (startPosition * (timePerc)) + (endPosition * (timeDif));
 		float size = (startSize + ((endSize - startSize) * timeDif));
 		// Squared fade: at half life alpha is a quarter of the tint's alpha.
-		float alpha = (timePred * timePred) * tint.a;
+		float alpha = (timePerc * timePerc) * tint.a;
 
 		// size is used as a half-width, so the drawn square is 2*size across, centred on pos.
 		Rect cont = new Rect((int)pos.x - (int)size, (int)pos.y - (int)size, 2 * (int)size, 2 * (int)size);

@@ -71,10 +71,10 @@ public class Platform
 			
 			float heightDif = (this.heightDif * Screen.height);
 			float widthDif = width * Screen.width;
-			float heightPred = heightDif/widthDif;
+			float heightPerc = heightDif/widthDif;
 			// Slope in pixels: a rise of 100 over 400 wide gives atan(0.25), about 0.245 radians,
 			// negated for screen rotation.
-			rotation = -Mathf.Atan(heightPred);
+			rotation = -Mathf.Atan(heightPerc);
 			// The image is stretched along the slope, so its length is the hypotenuse, not the
 			// flat width.
 			float length = Mathf.Sqrt((heightDif*heightDif) + (widthDif*widthDif));

@@ -362,14 +362,14 @@ public class SingScreen : CompetitionScreen
             textControl.SetText(text);
         }
 
-		float pcPos = game.GetFretboardInnerWidth()* 0.25f;
+		float laneWidth = game.GetFretboardInnerWidth()* 0.25f;
 
 		for (int i = 0; i < 4; i++)
 		{
-			Vector2 buttonPos = new Vector2(game.GetFretboardInnerStartX () + (0.125f + 0.25f * i) * game.GetFretboardInnerWidth(), game.GetFretboardStartY() + game.GetFretboardHeight() - pcPos * 0.65f);
-			Rect bR = new Rect(buttonPos.x - (pcPos /2), buttonPos.y - 1.2f * pcPos, pcPos, pcPos * 3);
+			Vector2 buttonPos = new Vector2(game.GetFretboardInnerStartX () + (0.125f + 0.25f * i) * game.GetFretboardInnerWidth(), game.GetFretboardStartY() + game.GetFretboardHeight() - laneWidth * 0.65f);
+			Rect pressRect = new Rect(buttonPos.x - (laneWidth /2), buttonPos.y - 1.2f * laneWidth, laneWidth, laneWidth * 3);
 
-			pressControls[i].SetDimensions(bR);
+			pressControls[i].SetDimensions(pressRect);
 
 			// Presses are ignored once the retry popup is showing. A press with no note in range
 			// is a miss and plays note -1000.
