@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class MendTests
+public class RuleTests
 {
     [Fact]
     public void ScoreShowsHundredthsWithTwoDigits()
