@@ -45,8 +45,6 @@ public class LoadingScreen : GameScreen
     
     private void SetProgressUI(float progress)
     {
-        progress = Mathf.Clamp01(progress);
-
         SetMessage("Loading ..");
     }
 

@@ -502,7 +502,6 @@ public class SingScreen : CompetitionScreen
                 intButtons /= 10;
 
                 lanes[0] = ((intButtons % 2) == 0) ? false : true;
-                intButtons /= 10;
 
                 buttons[idx] = new MovingButton(lanes, idx);
                 buttons[idx].Time = buttonTime + offset + currentHolder;
@@ -589,7 +588,6 @@ public class SingScreen : CompetitionScreen
             intButtons /= 10;
 
             lanes[0] = ((intButtons % 2) == 0) ? false : true;
-            intButtons /= 10;
 
 
             buttons[i] = new MovingButton(lanes, i);
